@@ -1,0 +1,71 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace Melretec.EKP
+{
+    /// <summary>
+    /// Plays the death animation, fires the explosion a quarter of the way in, then destroys the
+    /// drone's GameObject.
+    /// </summary>
+    public sealed class CentryDieState : EntityState<CentryController, CentrySettingsScriptableObject, CentryPhysics, CentryStats>
+    {
+        float stateTime;
+        float duration;
+        bool explode;
+
+        public CentryDieState(StateMachine stateMachine, CentryController controller, CentrySettingsScriptableObject settings, CentryPhysics physics, CentryStats stats) : base(stateMachine, controller, settings, physics, stats)
+        { }
+
+        public override void Start()
+        {
+            // Gravity and pathfinding are off so the wreck drifts only on a quarter of its last
+            // velocity.
+            physics.EnablePathfinding(false);
+            physics.CurrentVelocity *= 0.25f;
+            physics.GravityScale = 0;
+            stateTime = 0;
+            explode = false;
+            controller.transform.rotation = Quaternion.identity;
+
+            // Timing is taken from the death clip length, so the object lives exactly as long as
+            // that clip.
+            duration = controller.NewVisual.Clips.DeathLength;
+            controller.Visual.CrossFade(controller.NewVisual.Clips.DeathHash, 0);
+            controller.NewVisual.PlayHitVFX(controller.Center, Quaternion.identity);
+            // Disabling the hurt box stops further hits while dying.
+            controller.HurtBox.gameObject.SetActive(false);
+            base.Start();
+        }
+
+        public override void Update()
+        {
+            stateTime += Time.deltaTime;
+            // With a 2 second death clip the explosion plays after 0.5 seconds.
+            float realDuration = duration * 0.25f;
+
+            // The flag keeps the explosion to a single play per death.
+            if (stateTime > realDuration && !explode)
+            {
+                explode = true;
+                controller.NewVisual.PlayExplosionVFX(controller.Center, Quaternion.identity);
+            }
+
+            if (stateTime < duration)
+                return;
+
+            GameObject.Destroy(controller.gameObject);
+        }
+
+        private DamageType damageType;
+
+        public void SetDamageType(DamageType damageType)
+        {
+            this.damageType = damageType;
+        }
+
+        public override string ToString()
+        {
+            return "CentryDieState";
+        }
+    }
+}
