@@ -121,7 +121,8 @@ namespace Melretec.EKP
             {
                 while (!_loadOperations[i].isDone)
                 {
-                    _currentProgress += _loadOperations[i].progress;
+                    // Scenes already loaded count whole, plus this scene's share.
+                    _currentProgress = i + _loadOperations[i].progress;
                     OnProgressUpdated?.Invoke(ProgressNormalized);
                     yield return Wait.ForUpdate;
                 }

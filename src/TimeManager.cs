@@ -41,7 +41,12 @@ namespace Melretec.EKP
         /// Sets the time scale to a specific value.
         /// </summary>
         /// <param name="targetScale">Target scale of time</param>
-        public void SetScale(float targetScale) => Time.timeScale = targetScale;
+        public void SetScale(float targetScale)
+        {
+            // A running transition is stopped so it cannot overwrite this scale.
+            _slowDownCoroutine.Stop();
+            Time.timeScale = targetScale;
+        }
 
         /// <summary>
         /// Changes the time scale to a targetScale in a specific time.
@@ -85,6 +90,8 @@ namespace Melretec.EKP
                 // the scale reaches 0.
                 elapsed += Time.unscaledDeltaTime;
             }
+
+            Time.timeScale = targetScale;
         }
 
         /// <summary>
