@@ -5,7 +5,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Melretec.EKP;
 using Stubs;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Play
 {
@@ -49,6 +52,27 @@ namespace Play
                 case "wait":
                     Engine.Run(words.Length > 1 && int.TryParse(words[1], out var n) ? n : 1);
                     return true;
+                case "click" or "point" when words.Length > 1 && EventSystem.current:
+                    var target = GameObject.Find(words[1]);
+                    if (!target) Console.Error.WriteLine($"Nothing named {words[1]} on screen.");
+                    else if (words[0] == "click") EventSystem.current.Click(target);
+                    else EventSystem.current.Pointer(target);
+                    Engine.Step();
+                    return true;
+                case "release" when words.Length > 1:
+                    Engine.Release(words[1]);
+                    Engine.Step();
+                    return true;
+                case var control when control.StartsWith("<"):
+                    if (words.Length == 3 && float.TryParse(words[1], out var x) && float.TryParse(words[2], out var y))
+                        Engine.SetValue(control, new Vector2(x, y));
+                    else Engine.Press(control);
+                    Engine.Step();
+                    return true;
+                case "submit" when EventSystem.current:
+                    EventSystem.current.Submit();
+                    Engine.Step();
+                    return true;
                 default:
                     Console.Error.WriteLine($"Unknown command: {line}");
                     return true;
@@ -64,7 +88,28 @@ namespace Play
                 $"scene={UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}",
                 $"time={Time.timeScale:0.##}",
             };
+            parts.AddRange(UnityEngine.Object.FindObjectsOfType<UIBasePanel>().Where(Shown).Select(Panel));
+            var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
+            if (selected) parts.Add($"selected={selected.name}");
             return string.Join(" ", parts.Where(p => p is not null));
+        }
+
+        private static bool Shown(UIBasePanel panel)
+        {
+            var animator = (Animator)panel.Get("animator");
+            var show = (Melretec.AnimatorState)panel.Get("showState");
+            return animator && animator.GetCurrentAnimatorStateInfo(0).shortNameHash == show.NameHash;
+        }
+
+        /// <summary>A shown panel with its labels; "(off)" marks a button that cannot be pressed.</summary>
+        private static string Panel(UIBasePanel panel)
+        {
+            var labels = panel.GetComponentsInChildren<TMP_Text>().Select(t =>
+            {
+                var button = t.GetComponentInParent<Button>();
+                return button && !button.interactable ? t.text + " (off)" : t.text;
+            });
+            return $"{panel.name}=[{string.Join(", ", labels)}]";
         }
     }
 }

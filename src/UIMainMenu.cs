@@ -88,9 +88,9 @@ namespace Melretec.EKP
 
         private void OnNewGameClicked()
         {
-            // When TryLoad reports true, the method returns and the save is kept and the menu
-            // stays shown. Data is reset and the menu hidden only when it reports false.
-            if (nextGameSceneLoader.GetComponent<SceneLoader>().TryLoad())
+            // When TryLoad reports false, the method returns and the save is kept and the menu
+            // stays shown. Data is reset and the menu hidden only once the load has started.
+            if (!nextGameSceneLoader.GetComponent<SceneLoader>().TryLoad())
                 return;
 
             SaveManager.ResetData();

@@ -31,7 +31,8 @@ namespace Melretec.EKP.Tests
             var sceneManager = SceneManager.Instance;
             var transition = TransitionPlayer.Instance;
             var menuGameManager = GameManager.Instance;
-            Assert.True(sceneManager && transition && menuGameManager && TimeManager.Instance);
+            var save = Object.FindObjectOfType<SaveManager>();
+            Assert.True(sceneManager && transition && menuGameManager && TimeManager.Instance && save);
 
             sceneManager.LoadGameScene(Level1);
             Engine.RunFor(3f);
@@ -47,6 +48,8 @@ namespace Melretec.EKP.Tests
             Assert.Same(transition, TransitionPlayer.Instance);
             Assert.Single(Object.FindObjectsOfType<SceneManager>());
             Assert.Single(Object.FindObjectsOfType<TransitionPlayer>());
+            Assert.Same(save, Object.FindObjectOfType<SaveManager>());
+            Assert.Single(Object.FindObjectsOfType<SaveManager>());
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Melretec
+{
+    /// <summary>
+    /// Shows a string field as a tag picker in the inspector.
+    /// </summary>
+    public sealed class TagAttribute : PropertyAttribute
+    {
+    }
+}
