@@ -33,7 +33,7 @@ namespace Melretec.EKP
             physics.CurrentVelocity = UnityEngine.Vector2.zero;
             physics.Speed = 0;
 
-            cc?.CrossFade(controller.NewVisual.Clips.DashBounceHash);
+            controller.NewVisual?.CrossFade(controller.NewVisual.Clips.DashBounceHash);
 
             base.Start();
 
@@ -103,7 +103,7 @@ namespace Melretec.EKP
                 ChangeState(controller.FallState);
             }
             
-            controller.AudioHandler?.ChangeJumpParameters(stateTimer);
+            controller.AudioHandler?.ChangeJumpParameters(stateTimer, controller.Stats.JumpCount);
         }
 
         public override void FixedUpdate()

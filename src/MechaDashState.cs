@@ -236,11 +236,11 @@ namespace Melretec.EKP
             switch (direction)
             {
                 case DashDirection.Upward:
-                    cc?.CrossFade(controller.NewVisual.Clips.DashUpHash, 0);
+                    controller.NewVisual?.CrossFade(controller.NewVisual.Clips.DashUpHash, 0);
                     break;
 
                 case DashDirection.Downward:
-                    cc?.CrossFade(controller.NewVisual.Clips.DashDownHash, 0);
+                    controller.NewVisual?.CrossFade(controller.NewVisual.Clips.DashDownHash, 0);
                     break;
 
                 default:
@@ -252,7 +252,7 @@ namespace Melretec.EKP
                         directionAngle += 180;
                     }
                     controller.NewVisual.SpriteTransform.rotation = Quaternion.Euler(Vector3.forward * directionAngle);
-                    cc?.CrossFade(controller.NewVisual.Clips.DashForwardHash, 0);
+                    controller.NewVisual?.CrossFade(controller.NewVisual.Clips.DashForwardHash, 0);
                     break;
             }
 

@@ -142,7 +142,7 @@ namespace Melretec.EKP
                 {
                     // With no horizontal input a grounded dodge ends in LandState; otherwise it
                     // goes straight to walking.
-                    var dodgeState = controller.Input.Direction.x == 0 ? controller.LandState : controller.WalkState;
+                    var dodgeState = controller.Input.Direction.x == 0 ? (MechaState)controller.LandState : controller.WalkState;
                     ChangeState(dodgeState, false);
                 }
                 else

@@ -23,12 +23,12 @@ namespace Melretec.EKP
             if (controller.Physics.CoyoteTimer > 0f)
             {
                 grounded = true;
-                cc?.CrossFade(controller.NewVisual.Clips.GuardHash, 0);
+                controller.NewVisual?.CrossFade(controller.NewVisual.Clips.GuardHash, 0);
             }
             else
             {
                 grounded = false;
-                cc?.CrossFade(controller.NewVisual.Clips.AirGuardHash, 0);
+                controller.NewVisual?.CrossFade(controller.NewVisual.Clips.AirGuardHash, 0);
             }
 
             shooter.Disable();
@@ -47,7 +47,7 @@ namespace Melretec.EKP
 
         public override void Update()
         {
-            cc?.UpdateHorizontalDirection();
+            controller.NewVisual?.UpdateHorizontalDirection();
             physics.UpdateHorizontalDirection();
 
             if (physics.HorizontalDirectionChanged)
@@ -110,7 +110,7 @@ namespace Melretec.EKP
                 velocity.x = Mathf.Lerp(velocity.x, 0f,
                     Time.fixedDeltaTime / controller.NewSettings.GuardKnockBackDecelerationDuration);
                 physics.CurrentVelocity = velocity;
-                cc?.SetFloat(VerticalSpeedHash, 0f);
+                controller.NewVisual?.SetFloat(VerticalSpeedHash, 0f);
             }
             else
             {
@@ -128,19 +128,19 @@ namespace Melretec.EKP
                     Time.fixedDeltaTime / controller.NewSettings.GuardKnockBackDecelerationDuration);
                 physics.CurrentVelocity = velocity;
 
-                cc?.SetFloat(VerticalSpeedHash, -1f);
+                controller.NewVisual?.SetFloat(VerticalSpeedHash, -1f);
             }
 
             // The clip changes only when the coyote state flips, not on every step.
             if (controller.Physics.CoyoteTimer > 0f && !grounded)
             {
                 grounded = true;
-                cc?.CrossFade(controller.NewVisual.Clips.GuardHash, 0);
+                controller.NewVisual?.CrossFade(controller.NewVisual.Clips.GuardHash, 0);
             }
             else if (controller.Physics.CoyoteTimer <= 0f && grounded)
             {
                 grounded = false;
-                cc?.CrossFade(controller.NewVisual.Clips.AirGuardHash, 0);
+                controller.NewVisual?.CrossFade(controller.NewVisual.Clips.AirGuardHash, 0);
             }
         }
 

@@ -53,7 +53,7 @@ public class MechaMissilesLauncher : MonoBehaviour
 	public void Pickup(int ammo)
 	{
 		mechaController.NewVisual.BlinkColor = Color.cyan;
-		mechaController.NewVisual.Blink(BlinkType.FadeOneShot, 0.5f, useAdditionalCallback: false);
+		mechaController.NewVisual.Blink(BlinkType.FadeOneShot, 0.5f, infinite: false);
 		mechaController.AudioHandler.PlayLoadWeapon();
 		Ammo += ammo;
 		this.OnUpdateAmmo?.Invoke();

@@ -135,8 +135,20 @@ public sealed class MechaPhysics : BaseEntityPhysics
 		}
 	}
 
+	/// <summary>
+	/// Casts rays upward from behind, ahead of and beside the top of the body; a hit ends the
+	/// rise.
+	/// </summary>
 	public void CheckCeiling()
 	{
+		Vector2 origin = rigidbody.position + Vector2.up * NewSettings.CeilingOriginVerticalOffset;
+		bool CeilingRaycast(float horizontalOffset) =>
+			SimpleRaycast(out _, origin + Vector2.right * (horizontalOffset * HorizontalDirection), Vector2.up, NewSettings.CeilingRaycastDistance, NewSettings.CeilingLayer);
+		bool hit = CeilingRaycast(-NewSettings.CeilingOriginBackwardOffset) | CeilingRaycast(NewSettings.CeilingOriginForwardOffset) | CeilingRaycast(NewSettings.CeilingHorizontalOffset);
+		if (hit && CurrentVelocity.y > 0f)
+		{
+			ResetVerticalVelocity();
+		}
 	}
 
 	/// <summary>

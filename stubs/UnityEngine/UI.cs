@@ -88,6 +88,7 @@ namespace UnityEngine.UI
     {
         [field: SerializeField] public Sprite sprite { get; set; }
         [field: SerializeField] public float fillAmount { get; set; } = 1f;
+        [field: SerializeField] public float pixelsPerUnitMultiplier { get; set; } = 1f;
     }
 
     public class RawImage : Graphic
