@@ -89,9 +89,32 @@ namespace Play
                 $"time={Time.timeScale:0.##}",
             };
             parts.AddRange(UnityEngine.Object.FindObjectsOfType<UIBasePanel>().Where(Shown).Select(Panel));
+            if (MechaController.Instance) parts.Add(Mecha(MechaController.Instance));
+            var hud = UnityEngine.Object.FindObjectOfType<UIMechaHUD>();
+            if (hud) parts.Add(Hud(hud));
             var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
             if (selected) parts.Add($"selected={selected.name}");
             return string.Join(" ", parts.Where(p => p is not null));
+        }
+
+        /// <summary>The mecha: state, position, velocity, health, shield and weapon slot ("firing" while it fires).</summary>
+        private static string Mecha(MechaController mecha)
+        {
+            var p = mecha.transform.position;
+            var v = mecha.Physics ? mecha.Physics.CurrentVelocity : Vector2.zero;
+            var shooter = mecha.Shooter;
+            var weapon = shooter && shooter.Weapon ? $" weapon={shooter.WeaponIndex}{(shooter.Weapon.IsActive ? " firing" : "")}" : "";
+            return FormattableString.Invariant(
+                $"mecha={mecha.StateMachine?.CurrentState?.ToString() ?? "-"} pos=({p.x:0.00},{p.y:0.00}) vel=({v.x:0.00},{v.y:0.00}) hp={mecha.Stats.CurrentHealth} shield={mecha.Stats.CurrentShield}{weapon}");
+        }
+
+        /// <summary>The HUD: bar fills, and each counter's text while it is shown ("-" when hidden).</summary>
+        private static string Hud(UIMechaHUD hud)
+        {
+            string Counter(string container, string text) =>
+                ((GameObject)hud.Get(container)).activeSelf ? ((TMP_Text)hud.Get(text)).text : "-";
+            float health = ((UIProgressBar)hud.Get("healthBar")).Progress, shield = ((UIProgressBar)hud.Get("shieldBar")).Progress;
+            return FormattableString.Invariant($"hud=[hp={health:0.00} shield={shield:0.00} hmg={Counter("heavyMachineGun", "heavyMachineGunTMP")} laser={Counter("laser", "laserTMP")} missiles={Counter("missiles", "missilesTMP")}]");
         }
 
         private static bool Shown(UIBasePanel panel)

@@ -22,10 +22,21 @@ namespace Play
         /// <summary>Registers every scene of the build.</summary>
         public static void Register()
         {
+            // The project's layers (tag manager).
+            Engine.LayerNames[6] = "Ground";
+            Engine.LayerNames[7] = "Player";
+            Engine.LayerNames[8] = "Enemy";
+            Engine.LayerNames[9] = "PlayerHurtBox";
+            Engine.LayerNames[10] = "EnemyHurtBox";
+
             Engine.RegisterScene(MainMenu, BuildMainMenu);
             Engine.RegisterScene(Loading, () => { });
-            Engine.RegisterScene(Level1Managers, BuildManagers);
-            Engine.RegisterScene(Level1, () => { });
+            Engine.RegisterScene(Level1Managers, () =>
+            {
+                BuildManagers();
+                Play.Level1.BuildManagers();
+            });
+            Engine.RegisterScene(Level1, Play.Level1.Build);
         }
 
         /// <summary>Resets the engine, registers the scenes and loads the first one, as the player starts.</summary>

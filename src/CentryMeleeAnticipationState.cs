@@ -37,7 +37,7 @@ namespace Melretec.EKP
             if (lerp >= 1)
             {
                 // Chasers dash to the target; other melee types strike in place.
-                if(controller.NewSettings.MeleeBehaviour == MeleeType.Chaser)
+                if(controller.NewSettings.MeleeBehaviour == MeleeBehaviour.Chaser)
                     ChangeState(controller.MeleeState);
                 else
                     ChangeState(controller.MeleeAnimationState);
@@ -49,7 +49,7 @@ namespace Melretec.EKP
         {
             lerp = Mathf.Clamp01(lerp);
 
-            if (controller.NewSettings.MeleeBehaviour == MeleeType.Chaser)
+            if (controller.NewSettings.MeleeBehaviour == MeleeBehaviour.Chaser)
             {
                 Vector2 currentPosition = physics.Position;
                 Vector2 direction = (controller.TargetPosition - currentPosition).normalized;

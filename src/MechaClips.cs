@@ -315,8 +315,7 @@ namespace Melretec.EKP
             WalkLength = GetLength(walk);
 
             StartWalkHash = Animator.StringToHash(GetName(startWalk));
-            // The hash comes from the start walk clip, but the length is read from the walk clip.
-            StartWalkLength = GetLength(walk);
+            StartWalkLength = GetLength(startWalk);
 
             WallClimbHash = Animator.StringToHash(GetName(wallClimb));
             WallClimbLength = GetLength(wallClimb);

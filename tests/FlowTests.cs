@@ -17,11 +17,7 @@ namespace Melretec.EKP.Tests
     {
         private static GameScene Level1 => Resources.Load<GameScene>("Level1");
 
-        private static void Boot()
-        {
-            Scenes.Boot();
-            Engine.Step();
-        }
+        private static void Boot() => Game.Boot();
 
         [Fact]
         public void B1_FirstSceneWakesSingletonsAndPersistentOnesSurviveLoads()

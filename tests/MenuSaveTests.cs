@@ -13,21 +13,8 @@ namespace Melretec.EKP.Tests
     /// <summary>Main menu and save: jobs M1 and M2.</summary>
     public class MenuSaveTests
     {
-        /// <summary>Starts the game with its save folder, as a player's machine with or without a save.</summary>
-        private static void Boot(string dataDir = null)
-        {
-            dataDir ??= Path.Combine(Path.GetTempPath(), "EKP-tests", Guid.NewGuid().ToString());
-            Environment.SetEnvironmentVariable("EKP_DATA_DIR", dataDir);
-            Scenes.Boot();
-            SaveManager.ReadSaveData();
-            Engine.Step();
-        }
-
-        private static void Click(string name)
-        {
-            UnityEngine.EventSystems.EventSystem.current.Click(GameObject.Find(name));
-            Engine.Step();
-        }
+        private static void Boot(string dataDir = null) => Game.Boot(dataDir);
+        private static void Click(string name) => Game.Click(name);
 
         private static UIButtonText Button(string name) => GameObject.Find(name).GetComponent<UIButtonText>();
         private static string Label(string name) => GameObject.Find(name).GetComponentInChildren<TMPro.TMP_Text>().text;
