@@ -67,9 +67,15 @@ namespace Play
         {
             var crate = Sprite("Crate", null, position, 0);
             crate.gameObject.layer = LayerMask.NameToLayer("Enemy");
+            var building = crate.gameObject.AddComponent<BuildingDestructible>()
+                .Set("settings", Asset<BuildingSettings>("CrateSettings", ("flag", 101), ("maxHealth", 30),
+                    ("damagePhasesSprites", new Sprite[] { null, null }), ("destroyedSprite", null)));
+            crate.gameObject.AddComponent<BuildingDestructibleVisual>().Set(("building", building),
+                ("hitParticles", crate.gameObject.AddComponent<ParticleSystem>()));
             var hurtBox = New<HurtBox>("HurtBox", crate.transform).Set("owner", crate.gameObject);
             hurtBox.gameObject.layer = LayerMask.NameToLayer("EnemyHurtBox");
-            Box(hurtBox.gameObject, new Vector2(1.2f, 1.2f), new Vector2(0f, 0.6f)).isTrigger = true;
+            hurtBox.transform.localPosition = new Vector3(0f, 0.6f);
+            Box(hurtBox.gameObject, new Vector2(1.2f, 1.2f), Vector2.zero).isTrigger = true;
         }
 
         private static void Pickup(string name, float x, PowerUpType type, int index, int ammo)
@@ -98,7 +104,7 @@ namespace Play
                 var projectile = New<T>(tag, prefabs);
                 var rigidbody = projectile.Add<Rigidbody2D>();
                 rigidbody.gravityScale = 0f;
-                rigidbody.mass = 0.1f;
+                rigidbody.mass = 1f;
                 rigidbody.constraints = RigidbodyConstraints2D.FreezeRotation;
                 Box(projectile.gameObject, new Vector2(0.3f, 0.2f), Vector2.zero).isTrigger = true;
                 projectile.Add<SpriteRenderer>();

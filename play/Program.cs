@@ -16,6 +16,7 @@ namespace Play
     {
         public static int Main(string[] args)
         {
+            Scenes.ClearSave = args.Length > 0;
             Scenes.Boot();
             Engine.Step();
             if (args.Length > 0)

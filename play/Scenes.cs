@@ -39,6 +39,9 @@ namespace Play
             Engine.RegisterScene(Level1, Play.Level1.Build);
         }
 
+        /// <summary>The main menu's SaveManager starts from fresh data (its inspector option), for trying a game scene directly.</summary>
+        public static bool ClearSave;
+
         /// <summary>Resets the engine, registers the scenes and loads the first one, as the player starts.</summary>
         public static void Boot()
         {
@@ -51,7 +54,7 @@ namespace Play
         {
             New<GameSetup>("GameSetup").Set("initialLocale", Locale.CreateLocale("en"));
             BuildManagers(GameState.Menu);
-            New<SaveManager>("SaveManager");
+            New<SaveManager>("SaveManager").Set("clearDataOnAwake", ClearSave);
             New<SceneManager>("SceneManager");
             var transition = New<TransitionPlayer>("TransitionPlayer");
             transition.Set("animator", transition.Add<Animator>())

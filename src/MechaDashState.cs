@@ -257,6 +257,9 @@ namespace Melretec.EKP
             }
 
             initialAngle = Mathf.Atan2(forceDirection.y, forceDirection.x * physics.HorizontalDirection);
+            controller.NewVisual.Particles?.RotateDash(initialAngle);
+            controller.NewVisual.Particles?.PlayDash();
+            controller.AudioHandler?.PlayDash();
             
             controller.NewVisual.SpritesTrail.Play();
 

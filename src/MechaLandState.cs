@@ -25,6 +25,7 @@ namespace Melretec.EKP
 
             controller.NewVisual.CrossFade(controller.NewVisual.Clips.LandHash, 0);
             controller.NewVisual.PlayDustGroundVFX();
+            controller.AudioHandler?.PlayLand();
 
             shooter?.Disable();
 

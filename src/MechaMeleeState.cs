@@ -109,9 +109,9 @@ namespace Melretec.EKP
                 damageForce = Vector2.right * physics.HorizontalDirection;
                 stateTime = comboCount switch
                 {
-                    2 => controller.NewVisual.Clips.MeleeAir2Length,
-                    3 => controller.NewVisual.Clips.MeleeAir3Length,
-                    _ => controller.NewVisual.Clips.MeleeAir1Length,
+                    2 => physics.Grounded ? controller.NewVisual.Clips.MeleeGround2Length : controller.NewVisual.Clips.MeleeAir2Length,
+                    3 => physics.Grounded ? controller.NewVisual.Clips.MeleeGround3Length : controller.NewVisual.Clips.MeleeAir3Length,
+                    _ => physics.Grounded ? controller.NewVisual.Clips.MeleeGround1Length : controller.NewVisual.Clips.MeleeAir1Length,
                 };
 
                 // A forward swing lands only if it began airborne.
@@ -132,9 +132,9 @@ namespace Melretec.EKP
                 {
                     hash = comboCount switch
                     {
-                        2 => controller.NewVisual.Clips.MeleeAir2Hash,
-                        3 => controller.NewVisual.Clips.MeleeAir3Hash,
-                        _ => controller.NewVisual.Clips.MeleeAir1Hash,
+                        2 => controller.NewVisual.Clips.MeleeGround2Hash,
+                        3 => controller.NewVisual.Clips.MeleeGround3Hash,
+                        _ => controller.NewVisual.Clips.MeleeGround1Hash,
                     };
 
                     controller.NewVisual.CrossFade(hash, 0);

@@ -26,7 +26,12 @@ namespace Melretec.EKP
 
         #region Functions
 
-        private void Awake() => Singleton.MakePersistent(ref _instance, this);
+        private void Awake()
+        {
+            if (!Singleton.MakePersistent(ref _instance, this)) return;
+            // Starts from fresh data, as when trying a scene in the editor.
+            if (clearDataOnAwake) ResetData();
+        }
 
         private void OnApplicationQuit() => WriteSaveData();
 

@@ -27,13 +27,8 @@ namespace Melretec.EKP
         
         #region Private Methods
         
-        /// <summary>
-        /// The Debug.Break call pauses the Editor each time a shake starts.
-        /// </summary>
         private IEnumerator ShakeForTime(Vector3 center, float duration, float magnitude, float smoothTime)
         {
-            Debug.Break();
-            Debug.Log("quee?");
             for (float t = 0; t < duration; t += Time.deltaTime)
             {
                 // Picks a random point within magnitude of center, scaled by the object's world X
@@ -45,9 +40,8 @@ namespace Melretec.EKP
                 yield return null;
             }
 
-            // Only one SmoothDamp step toward center runs after the loop, so the object can finish
-            // short of center.
-            transform.position = Vector3.SmoothDamp(transform.position, center, ref _velocity, smoothTime);
+            // The shake ends back on center.
+            transform.position = center;
         }
 
         #endregion

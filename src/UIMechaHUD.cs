@@ -57,6 +57,8 @@ namespace Melretec.EKP
         private void Start()
         {
             MechaController.Instance.TakeDamageState.OnStart += MechaOnTakeDamageStart;
+            MechaController.Instance.DieState.OnStart += MechaOnTakeDamageStart;
+            MechaController.Instance.LandState.OnStart += MechaOnLandStart;
             MechaController.Instance.OnShieldHit += MechaOnShieldHit;
             MechaController.Instance.OnShieldRecovery += MechaOnShieldRecovery;
             MechaController.Instance.Shooter.OnWeaponShot += MechaOnWeaponShot;
@@ -72,6 +74,8 @@ namespace Melretec.EKP
         private void OnDisable()
         {
             MechaController.Instance.TakeDamageState.OnStart -= MechaOnTakeDamageStart;
+            MechaController.Instance.DieState.OnStart -= MechaOnTakeDamageStart;
+            MechaController.Instance.LandState.OnStart -= MechaOnLandStart;
             MechaController.Instance.OnShieldHit -= MechaOnShieldHit;
             MechaController.Instance.OnShieldRecovery -= MechaOnShieldRecovery;
             MechaController.Instance.Shooter.OnWeaponShot -= MechaOnWeaponShot;

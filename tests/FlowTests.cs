@@ -17,7 +17,8 @@ namespace Melretec.EKP.Tests
     {
         private static GameScene Level1 => Resources.Load<GameScene>("Level1");
 
-        private static void Boot() => Game.Boot();
+        /// <summary>Levels are loaded directly here, so the save starts fresh as for a scene tried in the editor.</summary>
+        private static void Boot() => Game.Boot(clearSave: true);
 
         [Fact]
         public void B1_FirstSceneWakesSingletonsAndPersistentOnesSurviveLoads()

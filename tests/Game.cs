@@ -17,8 +17,9 @@ namespace Melretec.EKP.Tests
         /// reload), the first scene loaded and one frame run. Each run gets its own save folder
         /// unless one is given.
         /// </summary>
-        public static void Boot(string dataDir = null)
+        public static void Boot(string dataDir = null, bool clearSave = false)
         {
+            Scenes.ClearSave = clearSave;
             dataDir ??= Path.Combine(Path.GetTempPath(), "EKP-tests", Guid.NewGuid().ToString());
             Environment.SetEnvironmentVariable("EKP_DATA_DIR", dataDir);
             Engine.Reset();

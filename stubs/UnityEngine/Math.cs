@@ -181,7 +181,23 @@ namespace UnityEngine
         public static Vector3 Cross(Vector3 a, Vector3 b) =>
             new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) => Lerp(a, b, t);
+        /// <summary>Turns the direction spherically and blends the length linearly.</summary>
+        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float ma = a.magnitude, mb = b.magnitude;
+            if (ma < 1e-6f || mb < 1e-6f) return Lerp(a, b, t);
+            Vector3 na = a / ma, nb = b / mb;
+            float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
+            var axis = nb - na * dot;
+            if (axis.sqrMagnitude < 1e-12f)
+            {
+                if (dot > 0) return Lerp(a, b, t);
+                axis = Cross(na, forward).sqrMagnitude > 1e-12f ? Cross(na, forward) : Cross(na, up);
+            }
+            float theta = (float)Math.Acos(dot) * t;
+            return (na * Mathf.Cos(theta) + axis.normalized * Mathf.Sin(theta)) * Mathf.Lerp(ma, mb, t);
+        }
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
         {
             Vector3 d = target - current;
