@@ -17,16 +17,14 @@ namespace Play
         public const string BulletExplosionPool = "BulletExplosion", MissileExplosionPool = "MissileExplosion",
             PickupPool = "PickupVFX";
 
-        /// <summary>Level1_Managers' own objects: the pool manager and the main camera.</summary>
+        /// <summary>Level1_Managers' own objects: the pool manager, the camera rig and the level's menus.</summary>
         public static void BuildManagers()
         {
             New<ObjectPoolerManager>("ObjectPoolerManager");
-            var camera = New<Camera>("Main Camera");
-            camera.tag = "MainCamera";
-            camera.orthographic = true;
-            camera.orthographicSize = 6f;
-            camera.transform.position = new Vector3(0f, 1f, -10f);
-            camera.Add<CinemachineBrain>();
+            Ui.Camera();
+            Ui.LevelMenus();
+            New<Timer>("LevelTimer").Set(("time", 300f), ("reversed", true));
+            New<ScreenPrinter>("ScreenPrinter");
         }
 
         /// <summary>Level1: ground, the mecha with its camera and HUD, pools, a target crate and pickups.</summary>
@@ -40,9 +38,8 @@ namespace Play
             Solid("Ledge", new Vector2(-9f, 2.75f), new Vector2(6f, 0.5f));
 
             var mecha = MechaPrefab.Build(Vector3.zero);
-            var camera = New<CinemachineVirtualCamera>("MechaVirtualCamera");
-            camera.transform.position = new Vector3(0f, 1f, -10f);
-            camera.Follow = mecha.CenterTransform;
+            Ui.VirtualCamera("MechaVirtualCamera", mecha.CenterTransform);
+            Trail(mecha);
 
             Pools();
             Crate(new Vector3(-20f, 0f));
@@ -52,6 +49,14 @@ namespace Play
             // The HUD lives here, not in Level1_Managers: its Start (and the overlay's) reads
             // MechaController.Instance, and the managers scene loads and starts frames before this one.
             Hud();
+        }
+
+        /// <summary>The turbo afterimages: a MechaTrail with its pooled renderers as children.</summary>
+        private static void Trail(MechaController mecha)
+        {
+            var trail = New<MechaTrail>("MechaTrail").Set(("controller", mecha), ("trailOffset", 0f),
+                ("baseSpriteRenderer", mecha.NewVisual.GetComponentInChildren<SpriteRenderer>(true)));
+            for (int i = 0; i < 4; i++) New<SpriteRenderer>("Afterimage", trail.transform).gameObject.SetActive(false);
         }
 
         private static void Solid(string name, Vector2 center, Vector2 size)
@@ -133,24 +138,24 @@ namespace Play
         {
             var canvas = New<Canvas>("HUDCanvas");
             canvas.renderMode = RenderMode.ScreenSpaceOverlay;
-            var hud = Ui<UIMechaHUD>("MechaHUD", canvas.transform);
+            var hud = Ui.Element<UIMechaHUD>("MechaHUD", canvas.transform);
             var shaker = hud.Add<Shaker>().Set(("amplitude", 8f), ("frequency", 2), ("smooth", true), ("duration", 0.3f),
                 ("magnitude", 5f), ("smoothTime", 0.05f));
             var healthBar = Bar("HealthBar", hud.transform, Color.green);
             var colorGroup = healthBar.Add<UIColorGroup>().Set("targetColor", Color.red);
             var shieldBar = Bar("ShieldBar", hud.transform, Color.cyan);
-            var recovery = Ui<Image>("Recovery", shieldBar.transform);
+            var recovery = Ui.Element<Image>("Recovery", shieldBar.transform);
             var (heavyMachineGun, heavyMachineGunText) = Counter("HeavyMachineGun", hud.transform);
             var (laser, laserText) = Counter("Laser", hud.transform);
             var (missiles, missilesText) = Counter("Missiles", hud.transform);
-            hud.Set(("container", hud.transform), ("center", Ui<RectTransform>("Center", hud.transform)),
+            hud.Set(("container", hud.transform), ("center", Ui.Element<RectTransform>("Center", hud.transform)),
                 ("healthBar", healthBar), ("shieldBar", shieldBar), ("recoveryBarImage", recovery),
                 ("heavyMachineGun", heavyMachineGun), ("heavyMachineGunTMP", heavyMachineGunText),
                 ("laser", laser), ("laserTMP", laserText), ("missiles", missiles), ("missilesTMP", missilesText),
                 ("maxDistance", 20f), ("smoothTime", 0.2f), ("velocityInfluence", 0.5f), ("shaker", shaker),
                 ("interpolationTime", 0.4f), ("interpolationRate", 0.05f), ("colorGroup", colorGroup));
 
-            var overlay = Ui<Image>("DamageOverlay", canvas.transform);
+            var overlay = Ui.Element<Image>("DamageOverlay", canvas.transform);
             overlay.color = new Color(1f, 0f, 0f, 0f);
             overlay.Add<MechaDamageCanvasController>().Set(("image", overlay), ("healthThreshold", 0.3f));
         }
@@ -158,9 +163,9 @@ namespace Play
         /// <summary>A progress bar: its fill, and the trailing image that follows it down.</summary>
         private static UIProgressBar Bar(string name, Transform parent, Color color)
         {
-            var bar = Ui<UIProgressBar>(name, parent);
-            var trail = Ui<Image>("Trail", bar.transform);
-            var fill = Ui<Image>("Fill", bar.transform);
+            var bar = Ui.Element<UIProgressBar>(name, parent);
+            var trail = Ui.Element<Image>("Trail", bar.transform);
+            var fill = Ui.Element<Image>("Fill", bar.transform);
             fill.color = color;
             return bar.Set(("initialProgress", 1f), ("delayTime", 0.25f), ("progressBarImage", fill), ("delayedProgressBarImage", trail));
         }
@@ -168,19 +173,11 @@ namespace Play
         /// <summary>A counter shown only while it has something to count.</summary>
         private static (GameObject, TextMeshProUGUI) Counter(string name, Transform parent)
         {
-            var counter = Ui<RectTransform>(name, parent).gameObject;
-            var text = Ui<TextMeshProUGUI>("Count", counter.transform);
+            var counter = Ui.Element<RectTransform>(name, parent).gameObject;
+            var text = Ui.Element<TextMeshProUGUI>("Count", counter.transform);
             text.text = "0";
             counter.SetActive(false);
             return (counter, text);
-        }
-
-        /// <summary>A UI object (with a RectTransform) holding one component.</summary>
-        private static T Ui<T>(string name, Transform parent) where T : Component
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
         }
     }
 }

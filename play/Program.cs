@@ -95,6 +95,8 @@ namespace Play
             if (hud) parts.Add(Hud(hud));
             var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
             if (selected) parts.Add($"selected={selected.name}");
+            var live = CameraManager.Instance ? CameraManager.Instance.Brain.ActiveVirtualCamera as Cinemachine.CinemachineVirtualCamera : null;
+            if (live) parts.Add($"camera={live.name}");
             return string.Join(" ", parts.Where(p => p is not null));
         }
 

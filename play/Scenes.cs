@@ -4,10 +4,7 @@ using Melretec;
 using Melretec.EKP;
 using Stubs;
 using UnityEngine;
-using TMPro;
-using UnityEngine.EventSystems;
 using UnityEngine.Localization;
-using UnityEngine.UI;
 using static Play.SceneKit;
 
 namespace Play
@@ -61,45 +58,12 @@ namespace Play
                 .Set("defaultTransition", Asset<TransitionSet>("Fade",
                     ("closeState", new AnimatorState("Close", 0.5f)),
                     ("openState", new AnimatorState("Open", 0.5f))));
-            New<EventSystem>("EventSystem");
-
-            var canvas = New<Canvas>("Canvas");
+            Ui.Camera("MainMenuCamera");
+            var canvas = Ui.Canvas("MainMenuMusic");
+            Ui.Background(canvas.transform);
             var loader = New<GameSceneLoader>("NextGameSceneLoader").Set("gameScene", Resources.Load<GameScene>("Level1"));
-            var menu = Panel<UIMainMenu>("MainMenu", canvas.transform).Set("nextGameSceneLoader", loader);
-            foreach (var (button, key) in new[] { ("newGame", "new_game"), ("continue", "continue"), ("settings", "settings"), ("quit", "quit") })
-            {
-                var name = char.ToUpper(button[0]) + button.Substring(1) + "Button";
-                menu.Set(button + "Button", ButtonText(name, menu.transform))
-                    .Set(button + "TextReference", new LocalizedString("Menu", key));
-            }
-        }
-
-        /// <summary>A panel shown by its animator's default state, with show and hide states.</summary>
-        private static T Panel<T>(string name, Transform parent) where T : UIBasePanel
-        {
-            var panel = New<T>(name, parent);
-            var animator = panel.Add<Animator>();
-            animator.Play("Show");
-            return panel.Set("animator", animator)
-                .Set("showState", new AnimatorState("Show", 0.25f))
-                .Set("hideState", new AnimatorState("Hide", 0.25f));
-        }
-
-        /// <summary>A button with its label, selection handler and styler.</summary>
-        private static UIButtonText ButtonText(string name, Transform parent)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            var label = New<TextMeshProUGUI>("Label", go.transform);
-            go.AddComponent<UISelectableHandler>();
-            var styler = go.AddComponent<UISelectableStyler>()
-                .Set("border", New<Image>("Border", go.transform))
-                .Set("fill", New<Image>("Fill", go.transform))
-                .Set("text", label);
-            return go.AddComponent<UIButtonText>()
-                .Set("button", go.AddComponent<Button>())
-                .Set("text", label)
-                .Set("styler", styler);
+            var menu = Ui.Panel<UIMainMenu>("MainMenu", canvas.transform, shown: true).Set("nextGameSceneLoader", loader);
+            Ui.Buttons(menu, ("newGame", "new_game"), ("continue", "continue"), ("settings", "settings"), ("quit", "quit"));
         }
 
         /// <summary>The managers that each scene set holds for itself.</summary>

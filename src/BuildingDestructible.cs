@@ -38,14 +38,16 @@ namespace Melretec.EKP
 
         public HitInfo HandleDamage(AttackInfo info)
         {
+            if (_destroyed) return HitInfo.FAILURE;
             Health -= info.DamageAmount;
             onHit?.Invoke(info, HitInfo.SUCCESS);
 
-            // Every hit reports success. Reaching zero saves the flag and writes the save file
-            // immediately.
+            // Every hit before destruction reports success. Reaching zero saves the flag and writes
+            // the save file immediately.
             if (Health > 0) return HitInfo.SUCCESS;
 
             // Building is destroyed
+            _destroyed = true;
             SaveManager.SaveData.AddFlag(settings.Flag);
             SaveManager.WriteSaveData();
             onHealthDepleted?.Invoke();
@@ -60,6 +62,7 @@ namespace Melretec.EKP
             if (!ignoreFlag && SaveManager.SaveData.HasFlag(settings.Flag))
             {
                 Health = 0;
+                _destroyed = true;
                 onHealthDepleted?.Invoke();
                 return;
             }

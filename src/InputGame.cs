@@ -118,20 +118,21 @@ namespace Melretec.EKP
             CurrentDevice = control.device.name;
             InputScheme controlScheme;
 
-            // Matches exact device names; any unlisted device counts as a generic Gamepad.
+            // Matches device names by their layout's prefix; any unlisted device counts as a generic
+            // Gamepad.
             switch (CurrentDevice)
             {
                 case "Keyboard":
                 case "Mouse":
                     controlScheme = InputScheme.Keyboard;
                     break;
-                case "PlayStation":
+                case var device when device.StartsWith("DualShock") || device.StartsWith("DualSense"):
                     controlScheme = InputScheme.PlayStation;
                     break;
-                case "Switch":
+                case var device when device.StartsWith("Switch"):
                     controlScheme = InputScheme.Switch;
                     break;
-                case "Xbox":
+                case var device when device.StartsWith("XInput") || device.StartsWith("Xbox"):
                     controlScheme = InputScheme.Xbox;
                     break;
                 default:

@@ -35,7 +35,8 @@ namespace Melretec.EKP
 
         private void Awake()
         {
-            _trailBuffer = new Queue<SpriteRenderer>();
+            // The afterimage renderers are this object's children.
+            _trailBuffer = new Queue<SpriteRenderer>(GetComponentsInChildren<SpriteRenderer>(true));
         }
 
         public void UpdateTimer()

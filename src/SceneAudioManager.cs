@@ -38,6 +38,10 @@ namespace Melretec.EKP
 
         private void Start()
         {
+            SetGeneralVolume(generalVolume);
+            SetMusicVolume(musicVolume);
+            SetSfxVolume(sfxVolume);
+
             switch (playMode)
             {
                 case MusicPlayMode.StartSilent:

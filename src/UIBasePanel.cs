@@ -69,6 +69,7 @@ namespace Melretec.EKP
         public virtual void Show()
         {
             // A zero-length cross-fade jumps straight into the state with no blend.
+            hideRoutine.Stop();
             animator.CrossFade((int)showState, 0f);
             onShowStarted?.Invoke();
             showRoutine.Play(AwaitAnimation(showState.Length));
@@ -79,6 +80,7 @@ namespace Melretec.EKP
             // Selection is cleared first so navigation cannot stay on a button of a panel that is
             // leaving.
             UIManager.CurrentSelectedObject = null;
+            showRoutine.Stop();
             animator.CrossFade((int)hideState, 0f);
             onHideStarted?.Invoke();
             hideRoutine.Play(AwaitAnimation(hideState.Length));

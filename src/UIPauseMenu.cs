@@ -154,10 +154,10 @@ namespace Melretec.EKP
         {
             // All four buttons must be assigned here, even though AddListener and SetText tolerate
             // missing ones.
-            resumeButton.enabled = value;
-            settingsButton.enabled = value;
-            mainMenuButton.enabled = value;
-            quitButton.enabled = value;
+            resumeButton.Interactable = value;
+            settingsButton.Interactable = value;
+            mainMenuButton.Interactable = value;
+            quitButton.Interactable = value;
         }
 
         public override string ToString()

@@ -1,11 +1,14 @@
+using FMODUnity;
 using Shade;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Melretec.EKP
 {
     /// <summary>
-    /// The UI's shared look: fonts, label gradients and the colours of selectables.
+    /// The UI's shared look and sound: fonts, label gradients, colours of panels and selectables,
+    /// canvas scaling and the select and submit sounds.
     /// </summary>
     public sealed class UISettings : ScriptableObject
     {
@@ -19,6 +22,14 @@ namespace Melretec.EKP
         [SerializeField] private Color selectedFillColor = Color.white;
         [SerializeField] private Color deselectedBorderColor = Color.white;
         [SerializeField] private Color deselectedFillColor = Color.white;
+        [SerializeField] private Color panelBorderColor = Color.white;
+        [SerializeField] private Color panelFillColor = Color.white;
+        [SerializeField] private Vector2 referenceResolution = new Vector2(1920, 1080);
+        [SerializeField] private float referencePixelsPerUnit = 100;
+        [SerializeField] private CanvasScaler.ScaleMode scaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+        [SerializeField] private EventReference selectAudioEvent;
+        [SerializeField] private EventReference submitAudioEvent;
+        [SerializeField] private EventReference submitFailAudioEvent;
 
         public static VertexGradient SelectedLabelGradient => Current.selectedLabelGradient;
         public static VertexGradient DeselectedLabelGradient => Current.deselectedLabelGradient;
@@ -26,6 +37,14 @@ namespace Melretec.EKP
         public static Color SelectedFillColor => Current.selectedFillColor;
         public static Color DeselectedBorderColor => Current.deselectedBorderColor;
         public static Color DeselectedFillColor => Current.deselectedFillColor;
+        public static Color PanelBorderColor => Current.panelBorderColor;
+        public static Color PanelFillColor => Current.panelFillColor;
+        public static Vector2 ReferenceResolution => Current.referenceResolution;
+        public static float ReferencePixelsPerUnit => Current.referencePixelsPerUnit;
+        public static CanvasScaler.ScaleMode ScaleMode => Current.scaleMode;
+        public static EventReference SelectAudioEvent => Current.selectAudioEvent;
+        public static EventReference SubmitAudioEvent => Current.submitAudioEvent;
+        public static EventReference SubmitFailAudioEvent => Current.submitFailAudioEvent;
 
         /// <summary>
         /// The font of a style, or null when none is set for it.

@@ -227,6 +227,9 @@ namespace Melretec.EKP.Tests
             Tap("<Gamepad>/buttonEast");
             Assert.Equal(InputScheme.Gamepad, InputGame.CurrentControlScheme);
             Assert.Equal("Button South", InputGame.GetBindingForAction(InputCommand.Jump));
+            Tap("<DualShockGamepad>/buttonEast");
+            Assert.Equal(InputScheme.PlayStation, InputGame.CurrentControlScheme);
+            Assert.Equal("Cross", InputGame.GetBindingForAction(InputCommand.Jump));
             Tap("<Keyboard>/q");
             Assert.Equal(InputScheme.Keyboard, InputGame.CurrentControlScheme);
             Assert.Equal("Space", InputGame.GetBindingForAction(InputCommand.Jump));
