@@ -93,6 +93,16 @@ namespace Play
             if (MechaController.Instance) parts.Add(Mecha(MechaController.Instance));
             var hud = UnityEngine.Object.FindObjectOfType<UIMechaHUD>();
             if (hud) parts.Add(Hud(hud));
+            if (IanController.Instance)
+            {
+                var at = IanController.Instance.transform.position;
+                parts.Add($"ian={OnFootState(IanController.Instance.StateMachine.CurrentState)} at=({at.x:0.0},{at.y:0.0})");
+            }
+            var follower = UnityEngine.Object.FindObjectOfType<FollowerController>();
+            if (follower) parts.Add($"follower={OnFootState(follower.StateMachine.CurrentState)}");
+            if (GameObject.Find("Hint")) parts.Add("hint");
+            var elevator = GameObject.Find("ElevatorButtons");
+            if (elevator) parts.Add($"elevator=[{string.Join(", ", elevator.GetComponentsInChildren<Button>().Select(b => b.name))}]");
             var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
             if (selected) parts.Add($"selected={selected.name}");
             var live = CameraManager.Instance ? CameraManager.Instance.Brain.ActiveVirtualCamera as Cinemachine.CinemachineVirtualCamera : null;
@@ -119,6 +129,10 @@ namespace Play
             float health = ((UIProgressBar)hud.Get("healthBar")).Progress, shield = ((UIProgressBar)hud.Get("shieldBar")).Progress;
             return FormattableString.Invariant($"hud=[hp={health:0.00} shield={shield:0.00} hmg={Counter("heavyMachineGun", "heavyMachineGunTMP")} laser={Counter("laser", "laserTMP")} missiles={Counter("missiles", "missilesTMP")}]");
         }
+
+        /// <summary>Ian's or the follower's state without its class name's prefix and suffix.</summary>
+        private static string OnFootState(object state) =>
+            state?.GetType().Name.Replace("Ian", "").Replace("Follower", "").Replace("State", "");
 
         private static bool Shown(UIBasePanel panel)
         {

@@ -15,6 +15,8 @@ namespace Play
         public const string Loading = "Assets/Scenes/Loading.unity";
         public const string Level1Managers = "Assets/Scenes/Level1/Level1_Managers.unity";
         public const string Level1 = "Assets/Scenes/Level1/Level1.unity";
+        public const string Level2Managers = "Assets/Scenes/Level2/Level2_Managers.unity";
+        public const string Level2 = "Assets/Scenes/Level2/Level2.unity";
 
         /// <summary>Registers every scene of the build.</summary>
         public static void Register()
@@ -25,6 +27,11 @@ namespace Play
             Engine.LayerNames[8] = "Enemy";
             Engine.LayerNames[9] = "PlayerHurtBox";
             Engine.LayerNames[10] = "EnemyHurtBox";
+            Engine.LayerNames[(int)FollowerController.LayersDirectory.Follower] = "Follower";
+            Engine.LayerNames[(int)FollowerController.LayersDirectory.Entity] = "Entity";
+            Engine.LayerNames[13] = "Platform";
+            Engine.LayerNames[14] = "Stairs";
+            Engine.LayerNames[15] = "StairTop";
 
             Engine.RegisterScene(MainMenu, BuildMainMenu);
             Engine.RegisterScene(Loading, () => { });
@@ -34,6 +41,12 @@ namespace Play
                 Play.Level1.BuildManagers();
             });
             Engine.RegisterScene(Level1, Play.Level1.Build);
+            Engine.RegisterScene(Level2Managers, () =>
+            {
+                BuildManagers();
+                OnFootLevel.BuildManagers();
+            });
+            Engine.RegisterScene(Level2, OnFootLevel.Build);
         }
 
         /// <summary>The main menu's SaveManager starts from fresh data (its inspector option), for trying a game scene directly.</summary>

@@ -29,12 +29,13 @@ namespace Melretec.EKP
         }
 
         /// <summary>
-        /// Editor-only: picks the stop nearest the elevator, then sorts the stops.
+        /// Editor-only: sorts the stops, then picks the stop nearest the elevator.
         /// </summary>
         private void OnValidate()
         {
             if (!elevator) return;
 
+            SortStops();
             float closestDistance = float.PositiveInfinity;
             for (int i = 0; i < stops.Length; i++)
             {
@@ -43,8 +44,6 @@ namespace Melretec.EKP
                 closestDistance = distance;
                 currentStop = i;
             }
-
-            SortStops();
         }
 
         /// <summary>

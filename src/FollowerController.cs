@@ -8,6 +8,15 @@ namespace Melretec.EKP
     /// </summary>
     public sealed class FollowerController : MonoBehaviour, ITriggerInteractor
     {
+        /// <summary>
+        /// The project's physics layers of the follower and of the other entities.
+        /// </summary>
+        public enum LayersDirectory
+        {
+            Follower = 11,
+            Entity = 12
+        }
+
         [SerializeField] private string currentState;
 
         [Tooltip("If false the follower stays idle.")]
@@ -51,8 +60,8 @@ namespace Melretec.EKP
         /// </summary>
         private void Awake()
         {
-            Physics2D.IgnoreLayerCollision((int)FollowerSystem.LayersDirectory.Follower, (int)PlayerController.LayersDirectory.Player);
-            Physics2D.IgnoreLayerCollision((int)FollowerSystem.LayersDirectory.Entity, (int)PlayerController.LayersDirectory.Player);
+            Physics2D.IgnoreLayerCollision((int)FollowerController.LayersDirectory.Follower, (int)IanController.LayersDirectory.Player);
+            Physics2D.IgnoreLayerCollision((int)FollowerController.LayersDirectory.Entity, (int)IanController.LayersDirectory.Player);
 
             StateMachine = new StateMachine();
 

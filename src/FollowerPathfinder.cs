@@ -54,9 +54,9 @@ namespace Melretec.EKP
 
         private void Awake()
         {
-            int entityLayer = (int)FollowerSystem.LayersDirectory.Entity;
+            int entityLayer = (int)FollowerController.LayersDirectory.Entity;
 
-            Physics2D.IgnoreLayerCollision((int)PlayerController.LayersDirectory.Player, entityLayer);
+            Physics2D.IgnoreLayerCollision((int)IanController.LayersDirectory.Player, entityLayer);
 
             _ai = GetComponent<AIPath>();
             _collider = GetComponent<Collider2D>();
@@ -98,7 +98,7 @@ namespace Melretec.EKP
 
             // Uses flags computed in the last Update, so the ground snap can lag the physics step
             // by a frame.
-            if (FollowerFlags.IsGrounded)
+            if (FollowerFlags.IsGrounded && !FollowerFlags.InStairs)
                 HandleGroundCollision();
 
             _ai.MovementUpdate(Time.fixedDeltaTime, out var nextPosition, out var nextRotation);
@@ -371,7 +371,7 @@ namespace Melretec.EKP
             Flags flags = new(false, false, false, false)
             {
                 IsGrounded = CheckGrounded(CurrentTarget.position),
-                InStairs = CheckStairs(CurrentTarget.position + (Vector3.up * settings.StairsCheckRadius)),
+                InStairs = CheckStairs(CurrentTarget.position + (Vector3.up * settings.StairsVerticalOffset)),
             };
             flags.OverStairs = CheckOverStairs(CurrentTarget.position, flags.IsGrounded, flags.InStairs);
             flags.UnderStairs = CheckUnderStairs(CurrentTarget.position, flags.InStairs);
@@ -384,7 +384,7 @@ namespace Melretec.EKP
             Flags flags = new(false, false, false, false)
             {
                 IsGrounded = CheckGrounded(target.position),
-                InStairs = CheckStairs(target.position + (Vector3.up * settings.StairsCheckRadius)),
+                InStairs = CheckStairs(target.position + (Vector3.up * settings.StairsVerticalOffset)),
             };
             flags.OverStairs = CheckOverStairs(target.position, flags.IsGrounded, flags.InStairs);
             flags.UnderStairs = CheckUnderStairs(target.position, flags.InStairs);
@@ -397,18 +397,14 @@ namespace Melretec.EKP
             groundMask = settings.GroundMask;
         }
 
-        /// <summary>
-        /// Both layer helpers pass groundMask by value and discard any result, so whether
-        /// groundMask changes depends on that helper.
-        /// </summary>
         public void AddLayerToGroundMask(int layer)
         {
-            layerHelper.AddLayer(groundMask, layer);
+            layerHelper.AddLayer(ref groundMask, layer);
         }
 
         public void RemoveLayerFromGroundMask(int layer)
         {
-            layerHelper.RemoveLayer(groundMask, layer);
+            layerHelper.RemoveLayer(ref groundMask, layer);
         }
 
         public Vector2 GetDirection()

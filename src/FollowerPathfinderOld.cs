@@ -106,7 +106,7 @@ namespace Melretec.EKP
         
         [SerializeField] private FollowerBox groundBox;
         [SerializeField] private FollowerBox underStairsBox;
-        [SerializeField] private OverStairsCheck overStairsBoxes;
+        [SerializeField] private SidesCheck overStairsBoxes;
         [SerializeField] private AIPath aI;
         /// <summary>
         /// When true, HandleGroundCollision does nothing, so neither snapping nor gravity changes
@@ -120,24 +120,6 @@ namespace Melretec.EKP
         private float _pathLenght;
         private float _nextPathRecalculationTime;
         private PathInterpolator.Cursor _cursor;
-
-        /// <summary>
-        /// A check box given as an offset from the tested position plus its full size in world
-        /// units.
-        /// </summary>
-        [Serializable]
-        private struct FollowerBox
-        {
-            public Vector2 PositionOffset;
-            public Vector2 Size;
-        }
-        
-        [Serializable]
-        private struct OverStairsCheck
-        {
-            public FollowerBox LeftCheck;
-            public FollowerBox RightCheck;
-        }
 
         #endregion
 

@@ -120,7 +120,7 @@ namespace Melretec.EKP
         {
             // Exact zero check; speed is forced to zero in FixedUpdate once it drops below 0.01.
             if (Pathfinder.CurrentSpeed == 0)
-                Visuals?.PlayAnimation(Settings.AnimationClips.Idle.NameHash);
+                Visuals?.UpdateIdle(Settings.AnimationClips.Idle);
             else if (ignoringPath)
             {
                 // When moving by hand the chosen direction drives the clip, because the visual

@@ -6,6 +6,14 @@ namespace Melretec.EKP
     /// </summary>
     public sealed class IanController : BaseEntityController, ITriggerInteractor, IDoorInteractor
     {
+        /// <summary>
+        /// The project's physics layer of the player.
+        /// </summary>
+        public enum LayersDirectory
+        {
+            Player = 7
+        }
+
 		/// <summary>
 		/// An instance of itself
 		/// </summary>

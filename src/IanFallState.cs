@@ -8,6 +8,13 @@ namespace Melretec.EKP
 
         public override void Update()
         {
+            // Within the coyote time after leaving the ground a jump is still taken.
+            if (!input.HoldingFallPlatform && input.PressingJump && physics.OnCoyoteTime)
+            {
+                ChangeState(controller.JumpState);
+                return;
+            }
+
             // Exit to land state if grounded or on stairs
             if (physics.Grounded || physics.OnStairs)
             {

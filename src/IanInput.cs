@@ -59,7 +59,7 @@ namespace Melretec.EKP
         /// <summary>
         /// Checks if the player has stopped pressing up
         /// </summary>
-        private bool _stopedPressingUp;
+        private bool _stopedPressingUp = true;
         /// <summary>
         /// The internal counter of the last time player pressed jump to keep track of the jump buffering
         /// </summary>

@@ -211,7 +211,7 @@ namespace Melretec.EKP {
         public void MoveDownStairs() {
             var hit = GroundRaycast(controller.Center, Settings.CenterGroundRaycastDistance);
 
-            if (hit.collider.TryGetComponent<IPlatform>(out var platform)) {
+            if (hit && hit.collider.TryGetComponent<IPlatform>(out var platform)) {
                 platform.FallThrough(collider);
                 // Nudges 0.05 down so the body starts below the platform's top.
                 MovePosition(Position + Vector2.down * 0.05f);
@@ -322,11 +322,11 @@ namespace Melretec.EKP {
         }
 
         public void UpdateHorizontalDirection() {
+            PreviousHorizontalDirection = HorizontalDirection;
             // Zero input keeps the last facing, so the character never resets to right when idle.
             if (_input.Direction.x == 0)
                 return;
 
-            PreviousHorizontalDirection = HorizontalDirection;
             HorizontalDirection = Mathf.Sign(_input.Direction.x);
         }
 

@@ -7,7 +7,7 @@ namespace ThirdParties
     public sealed class ToggleButtonsAttribute : Attribute
     {
         public ToggleButtonsAttribute(string trueText = "Yes", string falseText = "No", bool singleButton = false,
-            float sizeCompensation = 1f, string trueIcon = "", string falseIcon = "", string trueColor = "",
+            float sizeCompensation = 1f, string trueIcon = "", string falseIcon = "", string backgroundColor = "",
             string falseColor = "", string trueTooltip = "", string falseTooltip = "") { }
     }
 }

@@ -20,6 +20,9 @@ namespace UnityEngine
         [field: SerializeField] public AnimationClip[] animationClips { get; set; } = Array.Empty<AnimationClip>();
     }
 
+    /// <summary>A controller whose clips stand in for another's: here only its own clip list.</summary>
+    public class AnimatorOverrideController : RuntimeAnimatorController { }
+
     public struct AnimatorStateInfo
     {
         public int shortNameHash { get; internal set; }

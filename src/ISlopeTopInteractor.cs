@@ -1,0 +1,10 @@
+namespace Melretec.EKP
+{
+    /// <summary>
+    /// A mover whose ground check can leave out a platform's layer, so it can pass a slope top.
+    /// </summary>
+    public interface ISlopeTopInteractor
+    {
+        void RemoveLayerFromGroundMask(int layer);
+    }
+}
