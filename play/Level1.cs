@@ -43,6 +43,10 @@ namespace Play
 
             Pools();
             Crate(new Vector3(-20f, 0f));
+            // Two drones past the tall wall, out of the mecha's sight at the start.
+            CentryPrefab.Pools();
+            CentryPrefab.Build("MeleeCentry", new Vector3(20f, 2.5f), gun: false);
+            CentryPrefab.Build("GunCentry", new Vector3(28f, 3f), gun: true);
             Pickup("HeavyMachineGunAmmo", -3f, PowerUpType.Weapon, index: 2, ammo: 100);
             Pickup("MissilesAmmo", -4.5f, PowerUpType.Missiles, index: 0, ammo: 4);
             Pickup("ShieldPickup", -6f, PowerUpType.Shield, index: 0, ammo: 0);

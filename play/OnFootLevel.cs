@@ -131,7 +131,8 @@ namespace Play
             var collider = pathfinder.Add<BoxCollider2D>();
             collider.size = new Vector2(0.6f, 1.4f);
             collider.offset = new Vector2(0, 0.85f);
-            pathfinder.Add<AIPath>();
+            // The pathfinder drives the agent itself each physics step, so the agent does not move on its own.
+            pathfinder.Add<AIPath>().enabled = false;
             var controller = pathfinder.Add<FollowerController>();
             var center = New<Transform>("Center", pathfinder.transform);
             center.localPosition = new Vector3(0, 0.8f);

@@ -91,6 +91,8 @@ namespace Play
             };
             parts.AddRange(UnityEngine.Object.FindObjectsOfType<UIBasePanel>().Where(Shown).Select(Panel));
             if (MechaController.Instance) parts.Add(Mecha(MechaController.Instance));
+            parts.AddRange(UnityEngine.Object.FindObjectsOfType<CentryController>()
+                .Select(c => $"{c.name}={c.StateMachine.CurrentState}:{c.Stats.CurrentHealth}"));
             var hud = UnityEngine.Object.FindObjectOfType<UIMechaHUD>();
             if (hud) parts.Add(Hud(hud));
             if (IanController.Instance)

@@ -59,6 +59,7 @@ namespace Melretec.EKP
         /// </summary>
         private void OnValidate()
         {
+            StandByHash = Animator.StringToHash(GetName(standBy));
             IdleHash = Animator.StringToHash(GetName(idle));
             TurningAroundHash = Animator.StringToHash(GetName(turningAround));
             AwareHash = Animator.StringToHash(GetName(aware));

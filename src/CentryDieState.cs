@@ -27,10 +27,11 @@ namespace Melretec.EKP
             explode = false;
             controller.transform.rotation = Quaternion.identity;
 
-            // Timing is taken from the death clip length, so the object lives exactly as long as
-            // that clip.
-            duration = controller.NewVisual.Clips.DeathLength;
-            controller.Visual.CrossFade(controller.NewVisual.Clips.DeathHash, 0);
+            // Timing is taken from the death clip's length, so the object lives exactly as long as
+            // that clip. A melee kill plays the cut variant.
+            bool cut = damageType == DamageType.Melee;
+            duration = cut ? controller.NewVisual.Clips.DeathByCutLength : controller.NewVisual.Clips.DeathLength;
+            controller.Visual.CrossFade(cut ? controller.NewVisual.Clips.DeathByCutHash : controller.NewVisual.Clips.DeathHash, 0);
             controller.NewVisual.PlayHitVFX(controller.Center, Quaternion.identity);
             // Disabling the hurt box stops further hits while dying.
             controller.HurtBox.gameObject.SetActive(false);

@@ -66,7 +66,7 @@ namespace Melretec.EKP
         }
         public override string ToString()
         {
-            return "CentryMeleeState";
+            return "CentryMeleeAnimationState";
         }
 
         /// <summary>

@@ -40,6 +40,8 @@ namespace Melretec.EKP
 
         public override void End()
         {
+            // A hit can end the attack early; the weapon stops with it.
+            controller.Weapon.Stop();
             base.End();
         }
 

@@ -56,8 +56,9 @@ namespace Melretec.EKP
 
         private void Update()
         {
-            // Awareness needs the player within awareDistance and a clear line of sight.
-            if (!isAware)
+            // Awareness needs the player within awareDistance and a clear line of sight. A dying
+            // drone notices nothing.
+            if (!isAware && controller.StateMachine.CurrentState != controller.DieState)
             {
                 if (controller.DistanceToMecha <= awareDistance)
                 {

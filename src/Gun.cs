@@ -37,13 +37,15 @@ namespace Melretec.EKP
 
         public override void Trigger()
         {
-            // Trigger fires one shot at once, then UpdateRate repeats it every RateTime while the
-            // gun is active.
+            // Trigger fires one shot at once, then, unless the gun is one-shot, UpdateRate repeats it
+            // every RateTime while the gun is active.
             if (Ammo == 0)
                 return;
 
             base.Trigger();
             MakeDamage();
+            // A one-shot gun fires once per Trigger.
+            if (isOneShot) Stop();
         }
 
         protected override void MakeDamage()

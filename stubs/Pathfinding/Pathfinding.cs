@@ -66,13 +66,14 @@ namespace Pathfinding
     }
 
     /// <summary>
-    /// Moves towards target at maxSpeed, straight, when the owner calls MovementUpdate and
-    /// FinalizeMovement (it does not move by itself); canMove false holds it in place.
+    /// Moves towards target at maxSpeed, straight: by itself each physics step while enabled, or
+    /// when the owner calls MovementUpdate and FinalizeMovement; canMove false holds it in place.
     /// </summary>
     public class AIPath : MonoBehaviour
     {
         public bool canMove = true;
         public float maxSpeed = 1f;
+        public float maxAcceleration = -2.5f;
         public Vector3 gravity;
         public LayerMask groundMask = -1;
         public Transform target;
@@ -98,6 +99,14 @@ namespace Pathfinding
             _interpolator.SetPath(path.vectorPath);
             interpolator = _interpolator.start;
             if (canMove) nextPosition = Vector3.MoveTowards(nextPosition, steeringTarget, maxSpeed * deltaTime);
+        }
+
+        /// <summary>An enabled agent that can move steers itself each physics step.</summary>
+        private void FixedUpdate()
+        {
+            if (!canMove) return;
+            MovementUpdate(Time.deltaTime, out var nextPosition, out var nextRotation);
+            FinalizeMovement(nextPosition, nextRotation);
         }
 
         /// <summary>Moves the body (or the transform) to the position; an unchanged one leaves the body to gravity.</summary>
