@@ -38,7 +38,8 @@ namespace Play
             Solid("Ledge", new Vector2(-9f, 2.75f), new Vector2(6f, 0.5f));
 
             var mecha = MechaPrefab.Build(Vector3.zero);
-            Ui.VirtualCamera("MechaVirtualCamera", mecha.CenterTransform);
+            var playerCamera = Ui.VirtualCamera("MechaVirtualCamera", null);
+            playerCamera.Add<PlayerCameraHandler>().Set("followCamera", playerCamera);
             Trail(mecha);
 
             Pools();
