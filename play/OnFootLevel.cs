@@ -42,6 +42,8 @@ namespace Play
             BuildWorld();
             BuildDoors();
             var canvas = Ui.Canvas("Level2Music").transform;
+            Dialogues.BuildUi(canvas);
+            BuildDialogueTriggers();
             BuildItem(new Vector2(3, 0), canvas);
             BuildElevator(34, canvas);
             BuildCameras(ian.transform);
@@ -288,6 +290,18 @@ namespace Play
                 .Set("idleAnimationRange", new Vector2Int(1, 2)).Set("closeEnough", 0.05f)
                 .Set("destinations", new[] { -2f, 2f }).Set("speed", 1f);
 
+            var talk = npc.Add<DialogueNpc>().Set(("playMode", DialoguePlayMode.WaitForPlayer), ("dialogues", new[] { Dialogues.Npc() }));
+            npc.Add<BoxCollider2D>().Set(("isTrigger", true), ("size", new Vector2(1, 2)), ("offset", new Vector2(0, 1)));
+            var listener = npc.Add<DialogueTriggerListener>();
+            var flagEvent = System.Activator.CreateInstance(typeof(FlagListener).GetNestedType("FlagEvent", System.Reflection.BindingFlags.NonPublic));
+            var stop = new UnityEvent();
+            stop.AddListener(() => npc.Set("speed", 0f));
+            flagEvent.Set(("flag", Dialogues.TriggerKey), ("onInvoked", stop));
+            var events = System.Array.CreateInstance(flagEvent.GetType(), 1);
+            events.SetValue(flagEvent, 0);
+            listener.Set("flagEvents", events);
+            talk.Set("listener", listener);
+
             var start = New<Waypoint>("Waypoint0");
             start.transform.position = new Vector2(x - 2, 0);
             var ends = new[] { New<Waypoint>("Waypoint1"), New<Waypoint>("Waypoint2") };
@@ -297,6 +311,18 @@ namespace Play
         }
 
         #endregion
+
+        /// <summary>A thought in a zone past the platform, with its saved progress, and what Ian says on arrival.</summary>
+        private static void BuildDialogueTriggers()
+        {
+            var zone = Box("ThoughtZone", new Vector2(31.5f, 1.5f), new Vector2(1, 3), 0, trigger: true);
+            zone.Add<GuidComponent>().Set("guid", "6f1c1b0e-3f7a-4a59-9a63-2c1d2a4b5e61");
+            zone.Add<DialogueTrigger>().Set(("playMode", DialoguePlayMode.GameplayMode), ("disableOnUse", true),
+                ("dialogues", new[] { Dialogues.Thought() }));
+            var arrival = Box("Arrival", new Vector2(0, -50), new Vector2(1, 1), 0, trigger: true);
+            arrival.Add<DialogueTrigger>().Set(("playMode", DialoguePlayMode.AutoAdvance), ("playOnStart", true),
+                ("dialogues", new[] { Dialogues.Arrival() }));
+        }
 
         private static LayerMask Mask(params int[] layers)
         {

@@ -61,10 +61,11 @@ namespace Melretec.EKP
         {
             if (dialogue == null) return;
 
-            _currentDialogue = dialogue;
             _currentNode = dialogue.RootNode;
 
             if (!_currentNode) return;
+
+            _currentDialogue = dialogue;
 
             PlayMode = playMode;
             UIStyle = uiStyle;
@@ -102,6 +103,13 @@ namespace Melretec.EKP
             // The end trigger of the node being left fires before moving on to its child.
             OnNodeEnd?.Invoke(_currentNode.TriggerKeyOnEnd);
 
+            // A response node left with no selected response ends the dialogue.
+            if (_currentNode is DialogueResponseNode { SelectedResponse: null })
+            {
+                Quit(false);
+                return;
+            }
+
             _currentNode = _currentNode.ChildNode;
 
             if (!_currentNode)
@@ -113,13 +121,6 @@ namespace Melretec.EKP
             if (_currentNode is DialogueFlagNode)
             {
                 Skip();
-                return;
-            }
-
-            // A response node with no selected response ends the dialogue without being shown.
-            if (_currentNode is DialogueResponseNode { SelectedResponse: null })
-            {
-                Quit(false);
                 return;
             }
 
@@ -138,8 +139,8 @@ namespace Melretec.EKP
         }
 
         /// <summary>
-        /// A flag node only raises its start trigger and is never shown. It stays current, so the
-        /// next call to Next moves to its child. A flag node with no child ends the dialogue.
+        /// A flag node only raises its start trigger and is never shown; the dialogue moves on to
+        /// its child at once. A flag node with no child ends the dialogue.
         /// </summary>
         private void Skip()
         {
@@ -150,6 +151,7 @@ namespace Melretec.EKP
             }
 
             OnNodeStart?.Invoke(_currentNode.TriggerKeyOnStart);
+            Next();
         }
 
         public void Hide() => OnHide?.Invoke();

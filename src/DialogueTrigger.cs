@@ -173,11 +173,6 @@ namespace Melretec.EKP
 
     protected virtual void Start()
     {
-      // Dialogues driven by a timeline never auto-play.
-      if (this.playOnStart && this.playMode != DialoguePlayMode.UsedByTimeline)
-      {
-        StartDialogue();
-      }
     }
 
     /// <summary>
@@ -188,6 +183,12 @@ namespace Melretec.EKP
     {
       Manager.OnNodeStart += this.OnNodeStart;
       Manager.OnNodeEnd += this.OnNodeEnd;
+      // Played once the scene is loaded, when the dialogue UI listens to the manager. Dialogues
+      // driven by a timeline never auto-play.
+      if (this.playOnStart && this.playMode != DialoguePlayMode.UsedByTimeline)
+      {
+        StartDialogue();
+      }
     }
 
     private void OnBeforeLoadGameScene()

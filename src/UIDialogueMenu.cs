@@ -98,7 +98,7 @@ namespace Melretec.EKP
             _paused = false;
 
             if (nextButton)
-                nextButton.gameObject.SetActive(Manager.PlayMode == DialoguePlayMode.WaitForPlayer);
+                nextButton.gameObject.SetActive(Manager.PlayMode is DialoguePlayMode.WaitForPlayer or DialoguePlayMode.GameplayMode);
 
             UpdateValues(node);
             // Auto-advance timing starts only once the show animation has finished.
@@ -218,7 +218,7 @@ namespace Melretec.EKP
             if (Manager.CurrentNode is not DialogueSimpleNode)
                 return;
 
-            if (Manager.PlayMode != DialoguePlayMode.WaitForPlayer)
+            if (Manager.PlayMode is not (DialoguePlayMode.WaitForPlayer or DialoguePlayMode.GameplayMode))
                 return;
 
             // A press during a show or hide animation is ignored.
@@ -245,10 +245,10 @@ namespace Melretec.EKP
         {
             if (nextButton)
             {
-                // The next button appears only in wait-for-player mode, and never on a response
-                // node.
+                // The next button appears only when the player advances the dialogue, and never on
+                // a response node.
                 nextButton.gameObject.SetActive(node is not DialogueResponseNode &&
-                                                Manager.PlayMode == DialoguePlayMode.WaitForPlayer);
+                                                Manager.PlayMode is DialoguePlayMode.WaitForPlayer or DialoguePlayMode.GameplayMode);
             }
 
             UpdateText(node);
@@ -347,8 +347,8 @@ namespace Melretec.EKP
             {
                 foreach (var stylers in panelStylers)
                 {
-                    // Both panel colours go back to the default fill.
-                    stylers.OverrideColors(UISettings.PanelFillColor, UISettings.PanelFillColor);
+                    // The panel colours go back to the defaults.
+                    stylers.OverrideColors(UISettings.PanelBorderColor, UISettings.PanelFillColor);
                 }
             }
 

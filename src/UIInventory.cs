@@ -102,6 +102,7 @@ namespace Melretec.EKP
             // setting SelectedItem and leaves the game state as it was.
             if (_openFromDialogue)
             {
+                _openFromDialogue = false;
                 RemoveAllListeners();
                 DialogueManager.Instance.Show();
                 DialogueManager.Instance.Next();
