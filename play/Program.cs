@@ -100,6 +100,11 @@ namespace Play
                 var at = IanController.Instance.transform.position;
                 parts.Add($"ian={OnFootState(IanController.Instance.StateMachine.CurrentState)} at=({at.x:0.0},{at.y:0.0})");
             }
+            if (DialogueManager.Instance && DialogueManager.Instance.DialogueActive)
+            {
+                var node = DialogueManager.Instance.CurrentNode;
+                parts.Add($"dialogue=\"{(node.Speaker ? node.Speaker.DisplayName + ": " : "")}{node.DisplayText}\"");
+            }
             var follower = UnityEngine.Object.FindObjectOfType<FollowerController>();
             if (follower) parts.Add($"follower={OnFootState(follower.StateMachine.CurrentState)}");
             if (GameObject.Find("Hint")) parts.Add("hint");
@@ -146,7 +151,7 @@ namespace Play
         /// <summary>A shown panel with its labels; "(off)" marks a button that cannot be pressed.</summary>
         private static string Panel(UIBasePanel panel)
         {
-            var labels = panel.GetComponentsInChildren<TMP_Text>().Select(t =>
+            var labels = panel.GetComponentsInChildren<TMP_Text>().Where(t => t.text != "").Select(t =>
             {
                 var button = t.GetComponentInParent<Button>();
                 return button && !button.interactable ? t.text + " (off)" : t.text;
