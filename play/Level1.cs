@@ -64,7 +64,7 @@ namespace Play
             for (int i = 0; i < 4; i++) New<SpriteRenderer>("Afterimage", trail.transform).gameObject.SetActive(false);
         }
 
-        private static void Solid(string name, Vector2 center, Vector2 size)
+        internal static void Solid(string name, Vector2 center, Vector2 size)
         {
             var box = New<BoxCollider2D>(name);
             box.gameObject.layer = LayerMask.NameToLayer("Ground");
@@ -99,7 +99,7 @@ namespace Play
         /// The pooler and its prefabs, kept under an inactive container so they never wake themselves;
         /// the pool manager copies them (active) when the game scene has loaded.
         /// </summary>
-        private static void Pools()
+        internal static void Pools()
         {
             var pooler = New<ObjectPooler>("ObjectPooler");
             var prefabs = new GameObject("Prefabs").transform;
@@ -139,7 +139,7 @@ namespace Play
         }
 
         /// <summary>The HUD canvas: health and shield bars, ammo and missile counters, and the damage overlay.</summary>
-        private static void Hud()
+        internal static void Hud()
         {
             var canvas = New<Canvas>("HUDCanvas");
             canvas.renderMode = RenderMode.ScreenSpaceOverlay;

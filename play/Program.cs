@@ -91,6 +91,8 @@ namespace Play
             };
             parts.AddRange(UnityEngine.Object.FindObjectsOfType<UIBasePanel>().Where(Shown).Select(Panel));
             if (MechaController.Instance) parts.Add(Mecha(MechaController.Instance));
+            var boss = UnityEngine.Object.FindObjectOfType<Boss3Controller>();
+            if (boss) parts.Add(Boss(boss));
             parts.AddRange(UnityEngine.Object.FindObjectsOfType<CentryController>()
                 .Select(c => $"{c.name}={c.StateMachine.CurrentState}:{c.Stats.CurrentHealth}"));
             var hud = UnityEngine.Object.FindObjectOfType<UIMechaHUD>();
@@ -127,6 +129,10 @@ namespace Play
             return FormattableString.Invariant(
                 $"mecha={mecha.StateMachine?.CurrentState?.ToString() ?? "-"} pos=({p.x:0.00},{p.y:0.00}) vel=({v.x:0.00},{v.y:0.00}) hp={mecha.Stats.CurrentHealth} shield={mecha.Stats.CurrentShield}{weapon}");
         }
+
+        /// <summary>The boss: state, phase and health.</summary>
+        private static string Boss(Boss3Controller boss) =>
+            $"boss={boss.StateMachine.CurrentState?.GetType().Name.Replace("Boss3", "").Replace("State", "") ?? "-"} phase={boss.Phase} hp={boss.Health}";
 
         /// <summary>The HUD: bar fills, and each counter's text while it is shown ("-" when hidden).</summary>
         private static string Hud(UIMechaHUD hud)

@@ -17,6 +17,8 @@ namespace Play
         public const string Level1 = "Assets/Scenes/Level1/Level1.unity";
         public const string Level2Managers = "Assets/Scenes/Level2/Level2_Managers.unity";
         public const string Level2 = "Assets/Scenes/Level2/Level2.unity";
+        public const string Boss3LevelManagers = "Assets/Scenes/Boss3Level/Boss3Level_Managers.unity";
+        public const string Boss3Level = "Assets/Scenes/Boss3Level/Boss3Level.unity";
 
         /// <summary>Registers every scene of the build.</summary>
         public static void Register()
@@ -27,6 +29,8 @@ namespace Play
             Engine.LayerNames[8] = "Enemy";
             Engine.LayerNames[9] = "PlayerHurtBox";
             Engine.LayerNames[10] = "EnemyHurtBox";
+            // The collision matrix: enemies' bodies (saws, drills) pass through the player's; hit boxes do the harm.
+            Physics2D.IgnoreLayerCollision(7, 8);
             Engine.LayerNames[(int)FollowerController.LayersDirectory.Follower] = "Follower";
             Engine.LayerNames[(int)FollowerController.LayersDirectory.Entity] = "Entity";
             Engine.LayerNames[13] = "Platform";
@@ -47,6 +51,12 @@ namespace Play
                 OnFootLevel.BuildManagers();
             });
             Engine.RegisterScene(Level2, OnFootLevel.Build);
+            Engine.RegisterScene(Boss3LevelManagers, () =>
+            {
+                BuildManagers();
+                Play.Boss3Level.BuildManagers();
+            });
+            Engine.RegisterScene(Boss3Level, Play.Boss3Level.Build);
         }
 
         /// <summary>The main menu's SaveManager starts from fresh data (its inspector option), for trying a game scene directly.</summary>

@@ -68,6 +68,9 @@ namespace Melretec.EKP
             base.End();
             // Cleared on every exit.
             ShouldPlayBattleCry = false;
+            // A hit that leaves before arrival must not leave a pulled saw in mid-air.
+            if (wasSaw1Moving) controller.Saws[0].Hide();
+            if (wasSaw2Moving) controller.Saws[1].Hide();
         }
 
         public override void Update()

@@ -52,6 +52,7 @@ namespace Melretec.EKP
         {
             base.End();
             controller.DashHitBox.transform.localScale = Vector3.one;
+            controller.DashHitBox.Deactivate();
         }
 
         public override void Update()

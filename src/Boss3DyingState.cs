@@ -22,6 +22,7 @@ namespace Melretec.EKP
             base.Start();
             controller.Saws[0].OnBossDie();
             controller.Saws[1].OnBossDie();
+            for (int i = 0; i < controller.Drills.Count; i++) controller.Drills[i].OnBossDie();
             MechaController.Instance.OnBossDie();
             controller.Animator.CrossFade(Animator.StringToHash("Boss3@Dying"), 0);
             controller.DyingParticleSystem.Play();

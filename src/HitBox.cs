@@ -131,6 +131,7 @@ namespace Melretec.EKP
                     !this._objectsHit.Any(kvp => damageTaker.Transform.GetInstanceID() == kvp.Key))
                 {
                     this._attackHandler.HandleAttack(damageTaker);
+                    if (this._state == State.Inactive) return; // The handler deactivated the hit box.
                     this._objectsHit.Add(
                         new KeyValuePair<int, IDamageTaker>(damageTaker.Transform.GetInstanceID(), damageTaker)
                     );
