@@ -196,6 +196,7 @@ namespace Stubs
             Time.fixedDeltaTime = 0.02f;
             Cursor.visible = true;
             Resources.Loaded.Clear();
+            UnityEngine.Random.InitState(0);
             UnityEngine.SceneManagement.SceneManager.ClearEvents();
             OnReset?.Invoke();
         }
