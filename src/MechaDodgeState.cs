@@ -106,13 +106,13 @@ namespace Melretec.EKP
                             if (physics.Grounded)
                             {
                                 physics.Speed = controller.NewSettings.MaxSpeed;
-                                ChangeState(controller.JumpState);
+                                ChangeState(controller.JumpState, Dequeue);
                                 return;
                             }
 
                             if(controller.Stats.JumpCount <= controller.NewSettings.MaxJumps)
                             {
-                                ChangeState(controller.JumpState);
+                                ChangeState(controller.JumpState, Dequeue);
                                 return;
                             }
 
@@ -120,7 +120,7 @@ namespace Melretec.EKP
                         case InputCommand.Melee:
                             if (stateTimer > duration * .85f)
                             {
-                                ChangeState(controller.MeleeState);
+                                ChangeState(controller.MeleeState, Dequeue);
                                 return;
                             }
                             break;

@@ -60,7 +60,7 @@ namespace Melretec.EKP
                     case InputCommand.Dash:
                         if (physics.CanDash)
                         {
-                            ChangeState(controller.DashState);
+                            ChangeState(controller.DashState, Dequeue);
                             return;
                         }
 
@@ -68,7 +68,7 @@ namespace Melretec.EKP
                     case InputCommand.Dodge:
                         if (stats.CanDodge)
                         {
-                            ChangeState(controller.DodgeState);
+                            ChangeState(controller.DodgeState, Dequeue);
                             return;
                         }
 
@@ -81,11 +81,11 @@ namespace Melretec.EKP
                             if (physics.WallCoyoteTimer <= 0)
                             {
                                 controller.Stats.JumpCount++;
-                                ChangeState(controller.JumpState);
+                                ChangeState(controller.JumpState, Dequeue);
                             }
                             else
                             {
-                                ChangeState(controller.WallJumpState);
+                                ChangeState(controller.WallJumpState, Dequeue);
                             }
 
                             return;
@@ -93,7 +93,7 @@ namespace Melretec.EKP
 
                         break;
                     case InputCommand.Melee:
-                        ChangeState(controller.MeleeState);
+                        ChangeState(controller.MeleeState, Dequeue);
                         return;
                 }
             }

@@ -74,7 +74,7 @@ namespace Melretec.EKP
                             return;
                         }
 
-                        ChangeState(controller.DashState);
+                        ChangeState(controller.DashState, Dequeue);
                         break;
                     case InputCommand.Dodge:
                         if (!stats.CanDodge)
@@ -82,7 +82,7 @@ namespace Melretec.EKP
                             return;
                         }
 
-                        ChangeState(controller.DodgeState);
+                        ChangeState(controller.DodgeState, Dequeue);
                         break;
                 }
             }

@@ -84,7 +84,7 @@ namespace Melretec.EKP
                     case InputCommand.Dash:
                         if (physics.CanDash)
                         {
-                            ChangeState(controller.DashState);
+                            ChangeState(controller.DashState, Dequeue);
                             return;
                         }
 
@@ -92,7 +92,7 @@ namespace Melretec.EKP
                     case InputCommand.Dodge:
                         if (stats.CanDodge)
                         {
-                            ChangeState(controller.DodgeState);
+                            ChangeState(controller.DodgeState, Dequeue);
                             return;
                         }
 
@@ -104,7 +104,7 @@ namespace Melretec.EKP
                         if (controller.Stats.JumpCount <= controller.NewSettings.MaxJumps &&
                             stateTimer >= controller.NewSettings.JumpTimeToAirJump)
                         {
-                            ChangeState(controller.JumpState);
+                            ChangeState(controller.JumpState, Dequeue);
                             return;
                         }
 
@@ -112,7 +112,7 @@ namespace Melretec.EKP
                     case InputCommand.Melee:
                         if (stateTimer >= controller.NewSettings.JumpTimeToMelee)
                         {
-                            ChangeState(controller.MeleeState);
+                            ChangeState(controller.MeleeState, Dequeue);
                             return;
                         }
 

@@ -61,7 +61,7 @@ namespace Melretec.EKP
                     case InputCommand.Dash:
                         if (physics.CanDash)
                         {
-                            ChangeState(controller.DashState);
+                            ChangeState(controller.DashState, Dequeue);
                             return;
                         }
 
@@ -69,7 +69,7 @@ namespace Melretec.EKP
                     case InputCommand.Dodge:
                         if (stats.CanDodge)
                         {
-                            ChangeState(controller.DodgeState);
+                            ChangeState(controller.DodgeState, Dequeue);
                             return;
                         }
 
@@ -77,13 +77,13 @@ namespace Melretec.EKP
                     case InputCommand.Jump:
                         if (physics.Grounded)
                         {
-                            ChangeState(controller.JumpState);
+                            ChangeState(controller.JumpState, Dequeue);
                             return;
                         }
 
                         break;
                     case InputCommand.Melee:
-                        ChangeState(controller.MeleeState);
+                        ChangeState(controller.MeleeState, Dequeue);
                         return;
                 }
             }

@@ -1,3 +1,4 @@
+using Play;
 using Stubs;
 using UnityEngine;
 using Xunit;
@@ -233,6 +234,16 @@ namespace Melretec.EKP.Tests
             Tap("<Keyboard>/q");
             Assert.Equal(InputScheme.Keyboard, InputGame.CurrentControlScheme);
             Assert.Equal("Space", InputGame.GetBindingForAction(InputCommand.Jump));
+        }
+
+        [Fact]
+        public void OnePressSpendsOneJumpWhateverTheAirJumpWindow()
+        {
+            var mecha = NewGame();
+            mecha.NewSettings.Set("jumpTimeToAirJump", 0.05f);
+            Tap("<Keyboard>/space");
+            Engine.RunFor(0.3f);
+            Assert.Equal(1, mecha.Stats.JumpCount);
         }
 
         [Fact]
