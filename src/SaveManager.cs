@@ -31,6 +31,8 @@ namespace Melretec.EKP
             if (!Singleton.MakePersistent(ref _instance, this)) return;
             // Starts from fresh data, as when trying a scene in the editor.
             if (clearDataOnAwake) ResetData();
+            // Each game scene entered is written, so Continue loads the last one and its door.
+            SceneManager.OnGameSceneLoaded += WriteSaveData;
         }
 
         private void OnApplicationQuit() => WriteSaveData();

@@ -87,6 +87,29 @@ namespace Melretec.EKP.Tests
         }
 
         [Fact]
+        public void M1_ContinueAfterNewGameAndMainMenuLoadsTheLastLevel()
+        {
+            var dataDir = Path.Combine(Path.GetTempPath(), "EKP-tests", Guid.NewGuid().ToString());
+            Boot(dataDir);
+            Click("NewGameButton");
+            Engine.RunFor(3f);
+            Game.Tap("<Keyboard>/escape");
+            Engine.RunFor(1f);
+            Click("MainMenuButton");
+            Engine.RunFor(3f);
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Click("ContinueButton");
+            Engine.RunFor(3f);
+            Assert.Equal("Level1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Engine.Quit();
+
+            Boot(dataDir);
+            Click("ContinueButton");
+            Engine.RunFor(3f);
+            Assert.Equal("Level1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void M2_ContinueWithoutASaveDoesNothing()
         {
             Boot();
