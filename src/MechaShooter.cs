@@ -88,7 +88,7 @@ namespace Melretec.EKP
         private bool IsPlayerDead => mechaController.IsDead();
 
         /// <summary>
-        /// Shooting is blocked in dodge, guard, turn-around, land and missile states; when this
+        /// Shooting is blocked in dodge, guard, turn-around, land, missile and waiting states; when this
         /// turns false while firing, UpdateShooting stops the weapon.
         /// </summary>
         private bool CanPlayerShoot
@@ -98,7 +98,7 @@ namespace Melretec.EKP
                 State currentState = mechaController.StateMachine.CurrentState;
                 return currentState != mechaController.DodgeState && currentState != mechaController.GuardState && 
                        currentState != mechaController.TurnAroundState && currentState != mechaController.LandState &&
-                       currentState != mechaController.ShootMissilesState;
+                       currentState != mechaController.ShootMissilesState && currentState != mechaController.WaitingState;
             }
         }
 

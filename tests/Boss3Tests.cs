@@ -146,6 +146,8 @@ namespace Melretec.EKP.Tests
             var boss = Battle();
             Hit(boss, 18);
             Assert.True(RunUntil(() => boss.Drills[1].StateMachine.CurrentState == boss.Drills[1].EjectState, 6f));
+            Engine.Press("<Mouse>/leftButton");
+            Assert.True(RunUntil(() => MechaController.Instance.Shooter.Weapon.IsActive, 1f));
             Hit(boss, 40);
             Assert.Same(boss.DyingState, StateOf(boss));
             Assert.Equal(GameState.Cutscene, GameManager.Instance.CurrentState);
@@ -154,8 +156,10 @@ namespace Melretec.EKP.Tests
             Assert.All(boss.Saws, s => Assert.Same(s.HiddenState, s.StateMachine.CurrentState));
             Assert.DoesNotContain(Audio.Instances(Music), Playing);
 
-            int health = MechaHealth;
+            int health = MechaHealth, shots = Audio.Paths.Count(p => p == "event:/Mecha/Gun");
             Engine.RunFor(1.2f);
+            Assert.False(MechaController.Instance.Shooter.Weapon.IsActive);
+            Assert.Equal(shots, Audio.Paths.Count(p => p == "event:/Mecha/Gun"));
             Assert.Same(boss.EndDialogueNpc.Dialogues[0], DialogueManager.Instance.CurrentDialogue);
             Assert.Equal(health, MechaHealth);
             Assert.Same(MechaController.Instance.WaitingState, MechaController.Instance.StateMachine.CurrentState);
