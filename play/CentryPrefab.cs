@@ -60,7 +60,8 @@ namespace Play
                 ("spriteRenderers", Enumerable.Range(0, 3).Select(i => Sprite("Afterimage" + i, visualObject.transform, Vector3.zero, -1)).ToArray())));
 
             var hitBox = New<HitBox>("HitBox", drone.transform).Set(("targetLayerMask", (LayerMask)playerHurtBox), ("shape", 1), ("radius", 0.8f));
-            var hurtBox = New<HurtBox>("HurtBox", drone.transform).Set(("owner", drone.gameObject), ("hasAttraction", true));
+            var hurtBox = New<HurtBox>("HurtBox", drone.transform).Set(("owner", drone.gameObject), ("hasAttraction", true),
+                ("canBounceOnIt", true));
             hurtBox.gameObject.layer = LayerMask.NameToLayer("EnemyHurtBox");
             Box(hurtBox.gameObject, new Vector2(1f, 1f), Vector2.zero).isTrigger = true;
             Weapon weapon = null;

@@ -184,6 +184,22 @@ namespace Melretec.EKP.Tests
         }
 
         [Fact]
+        public void P4_AShieldedDashIntoADroneDamagesItAndBouncesUp()
+        {
+            var mecha = NewGame();
+            var drone = GameObject.Find("MeleeCentry").GetComponent<CentryController>();
+            mecha.transform.position = new Vector3(15f, 0f);
+            drone.transform.position = new Vector3(18f, 1f);
+            Engine.RunFor(mecha.NewSettings.DashCooldownTime);
+            Move(1);
+            Tap("<Keyboard>/leftShift");
+            Assert.True(RunUntil(() => StateOf(mecha) == mecha.DashBounceState, 1f));
+            Assert.True(drone.Stats.CurrentHealth < 30);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(RunUntil(() => mecha.Physics.CurrentVelocity.y > 0, 0.5f));
+        }
+
+        [Fact]
         public void P5_DodgeSwapsTheColliderIgnoresHitsAndHasACooldown()
         {
             var mecha = NewGame();
