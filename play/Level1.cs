@@ -51,6 +51,8 @@ namespace Play
             Pickup("HeavyMachineGunAmmo", -3f, PowerUpType.Weapon, index: 2, ammo: 100);
             Pickup("MissilesAmmo", -4.5f, PowerUpType.Missiles, index: 0, ammo: 4);
             Pickup("ShieldPickup", -6f, PowerUpType.Shield, index: 0, ammo: 0);
+            // The exit of Level2's door C, found by its DoorManager after the load.
+            OnFootLevel.NewDoor("DoorA", -25f, Letter.A, Letter.None, 2, New<DoorManager>("Doors").transform);
             // The HUD lives here, not in Level1_Managers: its Start (and the overlay's) reads
             // MechaController.Instance, and the managers scene loads and starts frames before this one.
             Hud();

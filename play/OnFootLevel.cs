@@ -1,7 +1,7 @@
 // The host's scene files of the on-foot level (the Level2 game scene): Ian, the follower, an NPC,
 // a dropped item, a slope, background stairs, one-way platforms, an elevator, doors and camera
 // zones, with the values the scenes would give them. Ground is y 0, from the wall at x -10 to x 46:
-//   x -8 door C (to the mecha's Level1)   x -5 door A (to door B)   x -2 follower   x 0 Ian
+//   x -8 door C (to the mecha's Level1, door A)   x -5 door A (to door B)   x -2 follower   x 0 Ian
 //   x 3 dropped item   x 6-10 slope up to a ledge at y 1 (x 10-12)   x 16-20 background stairs up
 //   to a one-way stair top at y 4 (x 16-24)   x 26-30 one-way platform at y 1.2
 //   x 33-35 elevator between y 0 and 4   x 38 door B (to door A)   x 40-44 NPC and waypoints
@@ -196,13 +196,13 @@ namespace Play
         private static void BuildDoors()
         {
             var manager = New<DoorManager>("Doors");
-            NewDoor("DoorC", -8, Letter.C, Letter.None, 1, manager.transform).Set("targetGameScene", Resources.Load<GameScene>("Level1"));
+            NewDoor("DoorC", -8, Letter.C, Letter.A, 1, manager.transform).Set("targetGameScene", Resources.Load<GameScene>("Level1"));
             NewDoor("DoorA", -5, Letter.A, Letter.B, 0, manager.transform);
             NewDoor("DoorB", 38, Letter.B, Letter.A, 0, manager.transform);
         }
 
-        /// <summary>A door's trigger; targetType 0 is SameScene, 1 DifferentScene.</summary>
-        private static Door NewDoor(string name, float x, Letter key, Letter target, int targetType, Transform parent)
+        /// <summary>A door's trigger; targetType 0 is SameScene, 1 DifferentScene, 2 ExitOnly.</summary>
+        internal static Door NewDoor(string name, float x, Letter key, Letter target, int targetType, Transform parent)
         {
             var box = Box(name, new Vector2(x, 0), new Vector2(1, 2), 0, parent, trigger: true);
             box.offset = new Vector2(0, 1);

@@ -237,14 +237,16 @@ namespace Melretec.EKP.Tests
         }
 
         [Fact]
-        public void W6_DoorManagerPlacesIanAtTheTargetDoorAndADoorLoadsTheMechaLevel()
+        public void W6_DoorManagerPlacesIanAtTheTargetDoorAndADoorLoadsTheMechaLevelAtItsDoor()
         {
             var ian = Start(Letter.B);
             Assert.Equal(new Vector2(38, 0), At(ian));
             Place(ian, -8, 0);
             Move(0, 1);
-            Assert.True(RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Level1", 4f));
+            // The mecha leaves Level1's door A through its ExitDoor.
+            Assert.True(RunUntil(() => MechaController.Instance && MechaController.Instance.StateMachine.CurrentState == MechaController.Instance.JumpState, 4f));
             Assert.Equal("Level1", SceneManager.CurrentGameScene.name);
+            Assert.Equal(-25f, MechaController.Instance.transform.position.x);
             Assert.Empty(Engine.Exceptions);
         }
 
