@@ -54,6 +54,7 @@ namespace Play
             var canvas = Ui.Canvas("Boss3Level");
             Object.FindObjectOfType<SceneAudioManager>().Set("playMode", 0); // StartSilent
             Dialogues.BuildUi(canvas.transform);
+            Ui.LevelMenus(canvas.transform);
             Arrows(saws.Select(s => s.SpriteRenderer.gameObject).Concat(drills.Select(d => d.SpriteRenderer.gameObject)).ToList());
             Level1.Hud();
         }

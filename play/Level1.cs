@@ -22,7 +22,7 @@ namespace Play
         {
             New<ObjectPoolerManager>("ObjectPoolerManager");
             Ui.Camera();
-            Ui.LevelMenus();
+            Ui.LevelMenus(Ui.Canvas("Level1Music").transform);
             New<Timer>("LevelTimer").Set(("time", 300f), ("reversed", true));
             New<ScreenPrinter>("ScreenPrinter");
         }

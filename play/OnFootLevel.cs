@@ -43,6 +43,7 @@ namespace Play
             BuildDoors();
             var canvas = Ui.Canvas("Level2Music").transform;
             Dialogues.BuildUi(canvas);
+            Ui.LevelMenus(canvas, withGameOver: false);
             BuildDialogueTriggers();
             BuildItem(new Vector2(3, 0), canvas);
             BuildElevator(34, canvas);

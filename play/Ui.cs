@@ -106,19 +106,19 @@ namespace Play
             return button.Add<UIButtonText>().Set(("button", button), ("text", label), ("styler", styler));
         }
 
-        /// <summary>A level's pause and game-over menus, with their managers and the die camera.</summary>
-        public static void LevelMenus()
+        /// <summary>A level's pause menu on its canvas, and where the mecha plays the game-over menu, with their managers and the die camera.</summary>
+        public static void LevelMenus(Transform canvas, bool withGameOver = true)
         {
             New<PauseManager>("PauseManager");
             New<InputPause>("InputPause").Set("enabledInStates", GameState.Gameplay | GameState.Pause);
-            var canvas = Canvas("Level1Music");
-            var pause = Panel<UIPauseMenu>("PauseMenu", canvas.transform, shown: false);
+            var pause = Panel<UIPauseMenu>("PauseMenu", canvas, shown: false);
             Buttons(pause, ("resume", "resume"), ("settings", "restart"), ("mainMenu", "main_menu"), ("quit", "quit"));
+            if (!withGameOver) return;
 
             var dieCamera = New<CinemachineVirtualCamera>("DieCamera");
             New<GameOverManager>("GameOverManager").Set(("dieCamera", dieCamera), ("mechaTargetLayer", new Melretec.SortingLayer(1)),
                 ("mechaTargetLayerOrder", 10));
-            var gameOver = Panel<UIGameOver>("GameOver", canvas.transform, shown: false);
+            var gameOver = Panel<UIGameOver>("GameOver", canvas, shown: false);
             gameOver.Set(("retryButton", Label(Element<Button>("RetryButton", gameOver.transform), "Retry")),
                 ("mainMenuButton", Label(Element<Button>("GameOverMainMenuButton", gameOver.transform), "Main menu")));
         }

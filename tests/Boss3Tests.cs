@@ -169,15 +169,19 @@ namespace Melretec.EKP.Tests
         public void K6_TheAlarmGivesWayToTheMusicAndArrowsPointAtHazardsOffScreen()
         {
             var boss = Level();
-            // The level starts silent but for the alarm.
-            Assert.Equal(new[] { Alarm }, Audio.Instances().Where(Playing).Select(i => i.ToString()));
+            // The level's music starts silent but for the alarm (the pause menu's first selection sounds too).
+            Assert.Equal(new[] { Alarm }, Audio.Instances().Where(Playing).Select(i => i.ToString()).Where(p => p.StartsWith("event:/Music")));
             Tap(Next);
             Assert.Empty(Audio.Instances(Alarm));
             var music = Audio.Instances(Music).Single();
             Assert.True(Playing(music));
-            GameManager.Instance.CurrentState = GameState.Pause;
+            Tap("<Keyboard>/escape");
+            Assert.Equal(0f, Time.timeScale);
             Assert.True(music.getPaused(out var paused) == FMOD.RESULT.OK && paused);
-            GameManager.Instance.CurrentState = GameState.Gameplay;
+            Engine.RunFor(0.3f);
+            Click("ResumeButton");
+            Assert.Equal(GameState.Gameplay, GameManager.Instance.CurrentState);
+            Assert.True(music.getPaused(out paused) == FMOD.RESULT.OK && !paused);
 
             // The mecha stands past the view's left side; a saw thrown at it goes there too.
             MechaController.Instance.transform.position = new Vector3(2f, 0f);
@@ -191,6 +195,19 @@ namespace Melretec.EKP.Tests
             boss.Saws[0].Hide();
             Engine.Step();
             Assert.False(arrow.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void K6_DeathInTheArenaShowsGameOverAndRetryReloadsIt()
+        {
+            var boss = Battle();
+            MechaController.Instance.HandleDamage(new AttackInfo { DamageAmount = 1, DamageType = DamageType.InstantDeath });
+            Engine.RunFor(0.5f);
+            Assert.True(GameObject.Find("GameOver").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Show"));
+            Click("RetryButton");
+            Engine.RunFor(3f);
+            Assert.Equal("Boss3Level", SceneManager.CurrentGameScene.name);
+            Assert.NotSame(boss, Object.FindObjectOfType<Boss3Controller>());
         }
 
         [Fact]

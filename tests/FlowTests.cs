@@ -120,7 +120,7 @@ namespace Melretec.EKP.Tests
             SceneManager.Instance.OnProgressUpdated += progress.Add;
             try
             {
-                Assert.True(SceneManager.Instance.LoadGameScene(Level1, Letter.B));
+                Assert.True(SceneManager.Instance.LoadGameScene(Level1, Letter.A));
                 Assert.Equal(0.01f, Time.timeScale);
                 Assert.False(SceneManager.Instance.LoadGameScene(Level1));
                 Assert.False(SceneManager.Instance.LoadScene(SceneSettings.MainMenuScenePath));
@@ -138,7 +138,7 @@ namespace Melretec.EKP.Tests
             Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.sceneCount);
             Assert.Equal(1f, Time.timeScale);
             Assert.Same(Level1, SceneManager.CurrentGameScene);
-            Assert.Equal(Letter.B, SceneManager.Instance.TargetDoorKey);
+            Assert.Equal(Letter.A, SceneManager.Instance.TargetDoorKey);
             Assert.NotEmpty(progress);
             Assert.All(progress, p => Assert.InRange(p, 0f, 1f));
             Assert.Equal(progress, progress.OrderBy(p => p));

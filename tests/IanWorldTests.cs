@@ -251,6 +251,17 @@ namespace Melretec.EKP.Tests
         }
 
         [Fact]
+        public void U1_EscapePausesTheOnFootLevelAndResumeReturnsToPlay()
+        {
+            Start();
+            Tap("<Keyboard>/escape");
+            Assert.Equal((GameState.Pause, 0f), (GameManager.Instance.CurrentState, Time.timeScale));
+            Engine.RunFor(0.3f);
+            Click("ResumeButton");
+            Assert.Equal((GameState.Gameplay, 1f), (GameManager.Instance.CurrentState, Time.timeScale));
+        }
+
+        [Fact]
         public void W7_TheElevatorCarriesIanBetweenItsStopsFromItsPanel()
         {
             var ian = Start();

@@ -66,7 +66,7 @@ namespace Melretec.EKP.Tests
             Assert.True(SaveManager.SaveData.AddItem(item));
             Assert.False(SaveManager.SaveData.AddItem(item));
             SaveManager.SaveData.AddFlag(7);
-            SceneManager.Instance.LoadGameScene(Resources.Load<GameScene>("Level1"), Letter.B);
+            SceneManager.Instance.LoadGameScene(Resources.Load<GameScene>("Level1"), Letter.A);
             Engine.RunFor(3f);
             Engine.Quit();
 
@@ -83,7 +83,7 @@ namespace Melretec.EKP.Tests
             Click("ContinueButton");
             Engine.RunFor(3f);
             Assert.Equal("Level1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Assert.Equal(Letter.B, SceneManager.Instance.TargetDoorKey);
+            Assert.Equal(Letter.A, SceneManager.Instance.TargetDoorKey);
         }
 
         [Fact]
