@@ -42,9 +42,10 @@ namespace Melretec.EKP
             {
                 ChangeState(controller.StartWalkingState);
             }
-
-            // Runs even after a transition above, since only the jump branch returns.
-            visual?.UpdateIdle();
+            else
+            {
+                visual?.UpdateIdle();
+            }
         }
 
         public override void FixedUpdate()

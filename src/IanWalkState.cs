@@ -39,9 +39,8 @@ namespace Melretec.EKP
                 ChangeState(controller.TurnAroundState);
             else if (Mathf.Abs(physics.CurrentVelocity.x) <= settings.IdleVelocityThreshold)
                 ChangeState(controller.IdleState);
-
-            // Runs even on a frame that requested a state change.
-            visual?.UpdateWalk();
+            else
+                visual?.UpdateWalk();
         }
 
         public override void FixedUpdate()

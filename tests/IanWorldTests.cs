@@ -60,14 +60,19 @@ namespace Melretec.EKP.Tests
             var ian = Start();
             var states = new List<State>();
             ian.StateMachine.OnStateChanged += states.Add;
+            var animator = ian.GetComponentInChildren<Animator>();
+            bool Playing(string clip) => animator.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(clip);
             Move(1);
+            Assert.True(RunUntil(() => StateOf(ian) == ian.StartWalkingState, 0.1f));
+            Assert.True(Playing("TurnRight"));
             Engine.RunFor(1f);
             Assert.Same(ian.WalkState, StateOf(ian));
             Assert.Equal(ian.Settings.MaxSpeed, ian.Physics.Speed);
             Move(-1);
             Assert.True(RunUntil(() => StateOf(ian) == ian.TurnAroundState, 0.1f));
+            Assert.True(Playing("TurnAroundLeft"));
             Move(0);
-            Assert.True(RunUntil(() => StateOf(ian) == ian.IdleState));
+            Assert.True(RunUntil(() => StateOf(ian) == ian.IdleState, 0.4f));
             Assert.Equal(new State[] { ian.StartWalkingState, ian.WalkState, ian.TurnAroundState, ian.IdleState }, states);
 
             Place(ian, 5.5f, 0);
