@@ -52,7 +52,14 @@ namespace Melretec.EKP
                 onConditionMet?.Invoke();
             }
             else
+            {
+                // Any other heading gives the interactor its whole ground mask back, so the
+                // platform holds it again.
+                if (other.TryGetComponent<ISlopeTopInteractor>(out ISlopeTopInteractor slopeTopInteractor))
+                    slopeTopInteractor.ResetGroundMask();
+
                 onConditionNotMet?.Invoke();
+            }
         }
 
         private void OnTriggerEnter2D(Collider2D other)
@@ -73,7 +80,12 @@ namespace Melretec.EKP
                 onConditionMet?.Invoke();
             }
             else
+            {
+                if (other.TryGetComponent<ISlopeTopInteractor>(out ISlopeTopInteractor slopeTopInteractor))
+                    slopeTopInteractor.ResetGroundMask();
+
                 onConditionNotMet?.Invoke();
+            }
         }
 
         /// <summary>

@@ -130,6 +130,9 @@ namespace Melretec.EKP.Tests
             Move(-0.7f, -0.7f);
             Assert.True(RunUntil(() => StateOf(ian) == ian.StairsState, 0.1f));
             Assert.True(RunUntil(() => StateOf(ian) == ian.WalkState && At(ian).y == 0f));
+            // The stair top is ground again on the next climb.
+            Move(0, 1);
+            Assert.True(RunUntil(() => StateOf(ian) == ian.IdleState && At(ian).y == 4f));
             Assert.Empty(Engine.Exceptions);
         }
 
