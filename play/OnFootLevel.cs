@@ -295,7 +295,7 @@ namespace Play
             var listener = npc.Add<DialogueTriggerListener>();
             var flagEvent = System.Activator.CreateInstance(typeof(FlagListener).GetNestedType("FlagEvent", System.Reflection.BindingFlags.NonPublic));
             var stop = new UnityEvent();
-            stop.AddListener(() => npc.Set("speed", 0f));
+            stop.AddListener(() => npc.enabled = false);
             flagEvent.Set(("flag", Dialogues.TriggerKey), ("onInvoked", stop));
             var events = System.Array.CreateInstance(flagEvent.GetType(), 1);
             events.SetValue(flagEvent, 0);

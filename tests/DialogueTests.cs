@@ -62,7 +62,7 @@ namespace Melretec.EKP.Tests
             Engine.RunFor(0.6f);
             Assert.Equal("Can you help me find my keycard?", Text);
             Assert.Equal("Mara", Speaker);
-            Assert.Equal(0f, (float)Object.FindObjectOfType<AnimateNPC>().Get("speed"));
+            Assert.False(GameObject.Find("Npc").GetComponent<AnimateNPC>().enabled);
             Assert.Equal("I will look for it.", GameObject.Find("Response0").GetComponentInChildren<TMP_Text>().text);
             Click("Response0");
             Engine.RunFor(0.3f);
