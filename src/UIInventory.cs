@@ -17,6 +17,8 @@ namespace Melretec.EKP
         private UIInventoryItem[] _items;
 
         private bool _openFromDialogue;
+
+        private bool _shown;
         
         protected override void Awake()
         {
@@ -87,9 +89,9 @@ namespace Melretec.EKP
 
         private void OnOpenInventory(InputAction.CallbackContext context)
         {
-            // Opens only from Gameplay state and switches it to Menu. A plain close switches it
-            // back.
-            if (GameManager.Instance.CurrentState != GameState.Gameplay)
+            // Opens only from Gameplay state while not shown, and switches it to Menu. A plain close
+            // switches it back.
+            if (GameManager.Instance.CurrentState != GameState.Gameplay || _shown)
                 return;
             
             GameManager.Instance.CurrentState = GameState.Menu;
@@ -98,6 +100,9 @@ namespace Melretec.EKP
 
         private void OnCloseMenuPerformed(InputAction.CallbackContext context)
         {
+            if (!_shown)
+                return;
+
             // When opened by an item node, closing without a pick resumes the dialogue without
             // setting SelectedItem and leaves the game state as it was.
             if (_openFromDialogue)
@@ -142,6 +147,7 @@ namespace Melretec.EKP
         public override void Show()
         {
             base.Show();
+            _shown = true;
             // Slots are built after the show starts. BuildItems moves selection to the first
             // filled slot.
             BuildItems(true);
@@ -150,6 +156,7 @@ namespace Melretec.EKP
         public override void Hide()
         {
             base.Hide();
+            _shown = false;
 
             foreach (var item in _items)
             {

@@ -91,6 +91,8 @@ namespace Melretec.EKP.Tests
             var ian = IanController.Instance;
             ian.transform.position = new Vector3(31.5f, 0);
             Engine.RunFor(0.4f);
+            // Closing an inventory that is not shown does nothing.
+            Tap(Close);
             Assert.Equal(GameState.Cutscene, GameManager.Instance.CurrentState);
             Assert.Equal("The stairs lead to the tower.", Text);
             Say();
@@ -125,6 +127,7 @@ namespace Melretec.EKP.Tests
             Engine.RunFor(0.6f);
             Click("Response1");
             Engine.RunFor(0.5f);
+            Tap(Inventory);
             var slot = Object.FindObjectsOfType<UIInventoryItem>().Single(s => s.Visible);
             Assert.Equal("Keycard", slot.Item.name);
             Assert.Same(slot.gameObject, UIManager.CurrentSelectedObject);
@@ -133,6 +136,7 @@ namespace Melretec.EKP.Tests
             Assert.Equal("That is it! Keep it for now.", Text);
             Say();
             Assert.False(Manager.DialogueActive);
+            Assert.Equal(GameState.Gameplay, GameManager.Instance.CurrentState);
         }
 
         [Fact]
