@@ -58,7 +58,8 @@ namespace UnityEngine
         public Vector2 Center => (Min + Max) * 0.5f;
         public Vector2 Size => Max - Min;
         public Aabb2D Expand(Vector2 half) => new Aabb2D(Min - half, Max + half);
-        public bool Contains(Vector2 p) => p.x >= Min.x && p.x <= Max.x && p.y >= Min.y && p.y <= Max.y;
+        /// <summary>Strictly inside: a point on the edge only touches, as resting bodies do.</summary>
+        public bool Contains(Vector2 p) => p.x > Min.x && p.x < Max.x && p.y > Min.y && p.y < Max.y;
         public Vector2 Clamp(Vector2 p) => new Vector2(Mathf.Clamp(p.x, Min.x, Max.x), Mathf.Clamp(p.y, Min.y, Max.y));
         /// <summary>Overlapping or touching, within a tolerance.</summary>
         public bool Touches(Aabb2D o, float tolerance = 0f) =>
@@ -399,7 +400,7 @@ namespace UnityEngine
         /// <summary>
         /// Sweeps a box of the given size (zero for a ray) from origin: each collider's box is grown by
         /// half the size and its slabs are tested against the centre's ray. Hits are sorted by distance;
-        /// a sweep that starts inside or touching a collider hits it at distance 0 with normal -direction.
+        /// a sweep that starts inside a collider hits it at distance 0 with normal -direction.
         /// </summary>
         private static List<RaycastHit2D> Cast(Vector2 origin, Vector2 size, Vector2 direction, float distance, int layerMask)
         {
