@@ -18,7 +18,11 @@ namespace UnityEngine.InputSystem
         private static readonly Dictionary<string, InputDevice> Devices = new Dictionary<string, InputDevice>(StringComparer.OrdinalIgnoreCase);
         private static readonly List<IObserver<InputControl>> AnyButton = new List<IObserver<InputControl>>();
 
-        static InputSystem() => Stubs.Engine.OnReset += Reset;
+        static InputSystem()
+        {
+            Stubs.Engine.OnReset += Reset;
+            Stubs.Engine.InputUpdate += () => { foreach (var action in Enabled.ToArray()) action.CheckInitialState(); };
+        }
 
         /// <summary>Each press (or non-zero value) of any control, before the actions see it.</summary>
         public static IObservable<InputControl> onAnyButtonPress { get; } = new AnyButtonPress();

@@ -134,6 +134,15 @@ namespace UnityEngine.InputSystem
             InputSystem.Enabled.Add(this);
         }
 
+        /// <summary>
+        /// Unity's initial state check, at the input update after Enable: a Value action that has seen
+        /// no control since (only then is its control null) starts from a bound control already held.
+        /// </summary>
+        internal void CheckInitialState()
+        {
+            if (type == InputActionType.Value && _control is null) Change(null, null);
+        }
+
         /// <summary>An action in progress is canceled first, as Unity does.</summary>
         public void Disable()
         {

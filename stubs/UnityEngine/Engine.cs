@@ -47,6 +47,8 @@ namespace Stubs
         public static bool HasQuit { get; private set; }
         /// <summary>Runs after each fixed step's FixedUpdate: the physics step.</summary>
         internal static event Action<float> PhysicsStep;
+        /// <summary>Runs at the start of each frame, before its messages: the input update.</summary>
+        internal static event Action InputUpdate;
         /// <summary>Each stand-in that keeps static state clears it here.</summary>
         internal static event Action OnReset;
 
@@ -119,6 +121,7 @@ namespace Stubs
             float scaled = Mathf.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
             Time.deltaTime = scaled;
             Time.time += scaled;
+            InputUpdate?.Invoke();
 
             ProcessSceneOps();
             Flush();
