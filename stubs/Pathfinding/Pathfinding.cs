@@ -85,7 +85,7 @@ namespace Pathfinding
         /// <summary>The point the agent steers to: the end of the path.</summary>
         public Vector3 steeringTarget => interpolator.valid ? path.vectorPath[^1] : transform.position;
 
-        /// <summary>Repaths to the target and gives the position one step of maxSpeed along the path.</summary>
+        /// <summary>Repaths to the target and gives the position one step of maxSpeed along the path, in XY.</summary>
         public void MovementUpdate(float deltaTime, out Vector3 nextPosition, out Quaternion nextRotation)
         {
             nextPosition = transform.position;
@@ -98,7 +98,8 @@ namespace Pathfinding
             path = new Path(transform.position, target.position);
             _interpolator.SetPath(path.vectorPath);
             interpolator = _interpolator.start;
-            if (canMove) nextPosition = Vector3.MoveTowards(nextPosition, steeringTarget, maxSpeed * deltaTime);
+            // Steers in the XY plane and keeps z, as A*'s 2D movement plane does.
+            if (canMove) nextPosition = (Vector3)Vector2.MoveTowards(nextPosition, steeringTarget, maxSpeed * deltaTime) + Vector3.forward * nextPosition.z;
         }
 
         /// <summary>An enabled agent that can move steers itself each physics step.</summary>
