@@ -208,12 +208,12 @@ namespace UnityEngine.EventSystems
             Execute<ISubmitHandler>(currentSelectedGameObject, h => h.OnSubmit(data));
         }
 
+        /// <summary>Collects the active handlers first, then calls them all, as Unity's ExecuteEvents does.</summary>
         private static void Execute<T>(GameObject target, Action<T> call)
         {
             if (!target.activeInHierarchy) return;
-            foreach (var handler in target.GetComponents<T>())
-                if (handler is not Behaviour b || b.isActiveAndEnabled)
-                    call(handler);
+            foreach (var handler in target.GetComponents<T>().Where(h => h is not Behaviour b || b.isActiveAndEnabled).ToList())
+                call(handler);
         }
 
         private void OnEnable() => current ??= this;
