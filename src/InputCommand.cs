@@ -19,5 +19,6 @@ namespace Melretec.EKP
         Look,
         Cursor,
         Pause,
+        Interact,
     }
 }

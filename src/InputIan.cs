@@ -85,13 +85,13 @@ namespace Melretec.EKP
         private void JumpAction(InputAction.CallbackContext context)
         {
             OnJump?.Invoke(context);
-            OnAnyInput(context, InputCommand.Move);
+            OnAnyInput(context, InputCommand.Jump);
         }
 
         private void InteractAction(InputAction.CallbackContext context)
         {
             OnInteract?.Invoke(context);
-            OnAnyInput(context, InputCommand.Move);
+            OnAnyInput(context, InputCommand.Interact);
         }
 
         private void OpenInventoryAction(InputAction.CallbackContext context)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cinemachine;
 using Play;
 using Stubs;
@@ -91,10 +92,13 @@ namespace Melretec.EKP.Tests
         {
             var ian = Start();
             var animator = ian.GetComponentInChildren<Animator>();
+            var commands = new List<InputCommand>();
+            InputGame.OnAny += (_, command) => commands.Add(command);
             ian.Stats.HasBionicLeg = false;
             Tap(Jump);
             Engine.RunFor(0.3f);
             Assert.Same(ian.IdleState, StateOf(ian));
+            Assert.Equal(new[] { InputCommand.Jump }, commands.Distinct());
             Assert.Equal("IanCrutches", animator.runtimeAnimatorController.name);
 
             ian.Stats.HasBionicLeg = true;
@@ -144,9 +148,12 @@ namespace Melretec.EKP.Tests
             Assert.False(Shown("Hint"));
             Place(ian, 1.8f, 0);
             Assert.True(Shown("Hint"));
+            var commands = new List<InputCommand>();
+            InputGame.OnAny += (_, command) => commands.Add(command);
             Tap("<Keyboard>/e");
             Engine.Step();
             Assert.False(Shown("Hint"));
+            Assert.Equal(new[] { InputCommand.Interact }, commands.Distinct());
             Assert.True(SaveManager.SaveData.HasItem(item.DialogueItem));
 
             // Standing at door A since the load, the first press of up enters it.
