@@ -24,14 +24,18 @@ namespace Melretec.EKP
             Rigidbody    
         }
         
+        void Start()
+        {
+            _lastPosition = transform.position;
+        }
+        
         void FixedUpdate()
         {
             if(directionType != Type.Transform) return;
             // When the position is unchanged, the last speed is kept rather than reset to zero.
             if(_lastPosition == transform.position) return;
             
-            // Example: moving 0.1 in x with a fixedDeltaTime of 0.02 gives a speed of 5. Because
-            // _lastPosition starts at zero, the first step measures distance from the origin.
+            // Example: moving 0.1 in x with a fixedDeltaTime of 0.02 gives a speed of 5.
             _speed = (this.transform.position - _lastPosition).x/Time.fixedDeltaTime;
             _lastPosition = transform.position;
         }

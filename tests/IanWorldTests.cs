@@ -209,6 +209,11 @@ namespace Melretec.EKP.Tests
             Assert.True(RunUntil(() => Playing("Walk") && At(visuals.transform).x > 40.5f, 6f));
             Assert.InRange(wobble.GetDirection(), 0.3f, 1f);
             Assert.True(RunUntil(() => At(visuals.transform).x == 44f, 5f));
+            // One placed away from the origin that stands still has no speed.
+            var still = SceneKit.New<AirWobbleInteractor>("StillWobble").Set("maxSpeed", 2f);
+            still.transform.position = new Vector2(5, 0);
+            Engine.RunFor(0.1f);
+            Assert.Equal(0f, still.GetDirection());
 
             var start = GameObject.Find("Waypoint0").GetComponent<Waypoint>();
             Assert.Contains(start.GetNextWaypoint().name, new[] { "Waypoint1", "Waypoint2" });
