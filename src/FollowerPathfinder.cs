@@ -245,9 +245,8 @@ namespace Melretec.EKP
                 return defaultPosition;
 
             // Height difference between the side rays raises the snap point: 0.1 gives 0.11, and
-            // 0.2 or more gives the full 0.22 since Lerp clamps. A missed side ray has point 0,0,
-            // which can push this to the clamp.
-            float slopeInfluence = Mathf.Lerp(0, .22f, (Mathf.Abs(rightRay.point.y - leftRay.point.y) / .2f));
+            // 0.2 or more gives the full 0.22 since Lerp clamps. A missed side ray gives none.
+            float slopeInfluence = rightRay && leftRay ? Mathf.Lerp(0, .22f, (Mathf.Abs(rightRay.point.y - leftRay.point.y) / .2f)) : 0f;
 
 
             // Calculate the average vertical position

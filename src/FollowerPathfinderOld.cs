@@ -402,7 +402,7 @@ namespace Melretec.EKP
             }
             
             //Average top position calculation
-            float offsets = Mathf.Lerp(0f,0.22f,Mathf.Abs(hitR.point.y - hitL.point.y) / 0.2f);
+            float offsets = hitR && hitL ? Mathf.Lerp(0f,0.22f,Mathf.Abs(hitR.point.y - hitL.point.y) / 0.2f) : 0f;
 
             float verticalPosition = averageHitPosition / hitCount;
 

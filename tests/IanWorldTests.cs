@@ -181,6 +181,20 @@ namespace Melretec.EKP.Tests
             Assert.True(RunUntil(() => follower.StateMachine.CurrentState == follower.StairsState, 0.2f));
             Assert.True(RunUntil(() => follower.StateMachine.CurrentState == follower.IdleState));
             Assert.Equal(4f, At(follower).y, 1);
+
+            // The older pathfinder at the stair top's edge, its side rays half off it, stands on it.
+            FollowerPathfinderOld old = null;
+            Engine.Build(() =>
+            {
+                old = SceneKit.New<FollowerPathfinderOld>("OldFollower").Set(("settings", follower.Settings), ("controller", follower));
+                old.Add<Rigidbody2D>();
+                old.Add<BoxCollider2D>().Set(("size", new Vector2(0.6f, 1.4f)), ("offset", new Vector2(0, 0.85f)));
+                old.Add<Pathfinding.Seeker>();
+                old.Add<Pathfinding.AIPath>();
+                old.transform.position = new Vector2(24.2f, 4);
+            });
+            Engine.RunFor(0.2f);
+            Assert.Equal(4f, At(old).y, 2);
         }
 
         [Fact]
