@@ -69,9 +69,9 @@ namespace Melretec.EKP
 
         private void Update()
         {
-            // Until both the controller target and the cached target exist, the cached target is
+            // Until the cached target is the controller's existing target, the cached target is
             // refreshed and no flags, direction or AI target are updated this frame.
-            if (!controller.Target || !CurrentTarget)
+            if (!controller.Target || CurrentTarget != controller.Target)
             {
                 CurrentTarget = controller.Target;
                 return;
