@@ -261,7 +261,7 @@ namespace Melretec.EKP
             else
             {
                 p.Release(this);
-                Debug.LogError($"A Path Error has happened:\n {p.error}");
+                Debug.LogError($"A Path Error has happened:\n {p.errorLog}");
             }
         }
 

@@ -11,6 +11,7 @@ namespace Pathfinding
     public class Path
     {
         public bool error;
+        public string errorLog = "";
         public List<Vector3> vectorPath = new List<Vector3>();
 
         public Path(Vector3 start, Vector3 end)
