@@ -34,7 +34,10 @@ namespace Melretec.EKP
             UpdateStairsVisuals();
             // if no longer following go to idle, if standing on the floor go to walking
             if (!Controller.Following)
+            {
                 ChangeState(Controller.IdleState);
+                return;
+            }
             // if by the time the path is finished the follower didn't get to the neeeded surface go back to walking
             if (Pathfinder.FollowerFlags.UnderStairs && Pathfinder.Direction.y <= deadzone)
             {
