@@ -36,6 +36,8 @@ namespace Melretec.EKP
                 {
                     ChangeState(controller.WalkState);
                 }
+
+                return;
             }
 
             // Check if moving downward off the stairs
@@ -49,6 +51,8 @@ namespace Melretec.EKP
                 {
                     ChangeState(controller.WalkState);
                 }
+
+                return;
             }
             
             // Update animations
