@@ -183,6 +183,9 @@ namespace Melretec.EKP
             _paused = false;
             UpdateValues(Manager.CurrentNode);
             Show(Manager.CurrentNode.Side);
+
+            _previousSide = Manager.CurrentNode.Side;
+            _previousSpeaker = Manager.CurrentNode.Speaker;
         }
         
         private void OnNextPerformed(InputAction.CallbackContext context)
@@ -195,7 +198,7 @@ namespace Melretec.EKP
 
         private void HandleLocaleChanged(UnityEngine.Localization.Locale locale)
         {
-            if (!Manager.DialogueActive)
+            if (!Manager.DialogueActive || Manager.UIStyle != uiStyle)
                 return;
             
             // Responses are hidden first. UpdateValues rebuilds them if the current node is a
