@@ -261,7 +261,7 @@ namespace Melretec.EKP
             else
             {
                 p.Release(this);
-                Debug.LogError($"A Path Error has happened:\n {p.error}");
+                Debug.LogError($"A Path Error has happened:\n {p.errorLog}");
             }
         }
 
@@ -402,7 +402,7 @@ namespace Melretec.EKP
             }
             
             //Average top position calculation
-            float offsets = Mathf.Lerp(0f,0.22f,Mathf.Abs(hitR.point.y - hitL.point.y) / 0.2f);
+            float offsets = hitR && hitL ? Mathf.Lerp(0f,0.22f,Mathf.Abs(hitR.point.y - hitL.point.y) / 0.2f) : 0f;
 
             float verticalPosition = averageHitPosition / hitCount;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cinemachine;
 using Play;
 using Stubs;
@@ -91,10 +92,13 @@ namespace Melretec.EKP.Tests
         {
             var ian = Start();
             var animator = ian.GetComponentInChildren<Animator>();
+            var commands = new List<InputCommand>();
+            InputGame.OnAny += (_, command) => commands.Add(command);
             ian.Stats.HasBionicLeg = false;
             Tap(Jump);
             Engine.RunFor(0.3f);
             Assert.Same(ian.IdleState, StateOf(ian));
+            Assert.Equal(new[] { InputCommand.Jump }, commands.Distinct());
             Assert.Equal("IanCrutches", animator.runtimeAnimatorController.name);
 
             ian.Stats.HasBionicLeg = true;
@@ -144,9 +148,12 @@ namespace Melretec.EKP.Tests
             Assert.False(Shown("Hint"));
             Place(ian, 1.8f, 0);
             Assert.True(Shown("Hint"));
+            var commands = new List<InputCommand>();
+            InputGame.OnAny += (_, command) => commands.Add(command);
             Tap("<Keyboard>/e");
             Engine.Step();
             Assert.False(Shown("Hint"));
+            Assert.Equal(new[] { InputCommand.Interact }, commands.Distinct());
             Assert.True(SaveManager.SaveData.HasItem(item.DialogueItem));
 
             // Standing at door A since the load, the first press of up enters it.
@@ -174,6 +181,20 @@ namespace Melretec.EKP.Tests
             Assert.True(RunUntil(() => follower.StateMachine.CurrentState == follower.StairsState, 0.2f));
             Assert.True(RunUntil(() => follower.StateMachine.CurrentState == follower.IdleState));
             Assert.Equal(4f, At(follower).y, 1);
+
+            // The older pathfinder at the stair top's edge, its side rays half off it, stands on it.
+            FollowerPathfinderOld old = null;
+            Engine.Build(() =>
+            {
+                old = SceneKit.New<FollowerPathfinderOld>("OldFollower").Set(("settings", follower.Settings), ("controller", follower));
+                old.Add<Rigidbody2D>();
+                old.Add<BoxCollider2D>().Set(("size", new Vector2(0.6f, 1.4f)), ("offset", new Vector2(0, 0.85f)));
+                old.Add<Pathfinding.Seeker>();
+                old.Add<Pathfinding.AIPath>();
+                old.transform.position = new Vector2(24.2f, 4);
+            });
+            Engine.RunFor(0.2f);
+            Assert.Equal(4f, At(old).y, 2);
         }
 
         [Fact]
@@ -202,6 +223,11 @@ namespace Melretec.EKP.Tests
             Assert.True(RunUntil(() => Playing("Walk") && At(visuals.transform).x > 40.5f, 6f));
             Assert.InRange(wobble.GetDirection(), 0.3f, 1f);
             Assert.True(RunUntil(() => At(visuals.transform).x == 44f, 5f));
+            // One placed away from the origin that stands still has no speed.
+            var still = SceneKit.New<AirWobbleInteractor>("StillWobble").Set("maxSpeed", 2f);
+            still.transform.position = new Vector2(5, 0);
+            Engine.RunFor(0.1f);
+            Assert.Equal(0f, still.GetDirection());
 
             var start = GameObject.Find("Waypoint0").GetComponent<Waypoint>();
             Assert.Contains(start.GetNextWaypoint().name, new[] { "Waypoint1", "Waypoint2" });
