@@ -84,7 +84,8 @@ namespace Play
                     ("damagePhasesSprites", new Sprite[] { null, null }), ("destroyedSprite", null)));
             crate.gameObject.AddComponent<BuildingDestructibleVisual>().Set(("building", building),
                 ("hitParticles", crate.gameObject.AddComponent<ParticleSystem>()));
-            var hurtBox = New<HurtBox>("HurtBox", crate.transform).Set("owner", crate.gameObject);
+            // No owner, as its tooltip allows: the hurt box finds the crate's handler in its parent.
+            var hurtBox = New<HurtBox>("HurtBox", crate.transform);
             hurtBox.gameObject.layer = LayerMask.NameToLayer("EnemyHurtBox");
             hurtBox.transform.localPosition = new Vector3(0f, 0.6f);
             Box(hurtBox.gameObject, new Vector2(1.2f, 1.2f), Vector2.zero).isTrigger = true;

@@ -26,11 +26,11 @@ namespace Melretec.EKP
         // The IDamageHandler that handles damage for this HurtBox.
         private IDamageHandler _damageHandler;
         
-        public Transform Transform => this.owner.transform;
+        public Transform Transform => this.owner ? this.owner.transform : this.transform;
         /// <summary>
-        /// Falls back to the owner's transform when no attraction point is assigned.
+        /// Falls back to the owner's transform (or this one's) when no attraction point is assigned.
         /// </summary>
-        public Transform AttractionTransform => !this.attractionPoint ? this.owner.transform : this.attractionPoint.transform;
+        public Transform AttractionTransform => !this.attractionPoint ? this.Transform : this.attractionPoint.transform;
         public bool HasAttraction => this.hasAttraction;
         public bool CanBounceOnIt => this.canBounceOnIt;
 
@@ -43,10 +43,6 @@ namespace Melretec.EKP
 
         private void OnValidate()
         {
-            // Without an owner the handler is not looked up, and TakeDamage returns a default
-            // HitInfo while no handler is set.
-            if (!this.owner) return;
-            
             // if not on this object, check in parent
             this._damageHandler = this.GetComponent<IDamageHandler>() ?? this.GetComponentInParent<IDamageHandler>();
         }

@@ -46,7 +46,7 @@ namespace Melretec.EKP.Tests
             }
             var clips = mecha.NewVisual.Clips;
             Assert.Equal(new[] { clips.MeleeGround1Hash, clips.MeleeGround2Hash, clips.MeleeGround3Hash }, combo);
-            // Each swing hits the crate once.
+            // Each swing hits the crate once, through its hurt box that has no owner.
             Assert.Equal(30 - 3 * mecha.NewSettings.WeakMeleeDamageAmount, Crate.Health);
             Assert.Empty(Engine.Exceptions);
         }
