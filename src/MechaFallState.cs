@@ -80,7 +80,9 @@ namespace Melretec.EKP
                         {
                             if (physics.WallCoyoteTimer <= 0)
                             {
-                                controller.Stats.JumpCount++;
+                                // Falling without a jump spends the ground jump; JumpState counts this one.
+                                if (controller.Stats.JumpCount == 0)
+                                    controller.Stats.JumpCount++;
                                 ChangeState(controller.JumpState, Dequeue);
                             }
                             else

@@ -105,6 +105,16 @@ namespace Melretec.EKP.Tests
             Tap("<Keyboard>/space");
             Engine.Step();
             Assert.Equal(2, mecha.Stats.JumpCount);
+
+            // After a ground jump and an air dash, the air jump out of the fall counts once too.
+            RunUntil(() => StateOf(mecha) == mecha.IdleState);
+            Tap("<Keyboard>/space");
+            Engine.RunFor(0.2f);
+            Tap("<Keyboard>/leftShift");
+            Assert.True(RunUntil(() => StateOf(mecha) == mecha.FallState));
+            Tap("<Keyboard>/space");
+            Assert.Same(mecha.JumpState, StateOf(mecha));
+            Assert.Equal(2, mecha.Stats.JumpCount);
         }
 
         [Fact]
