@@ -51,7 +51,7 @@ namespace Melretec.EKP
         protected override void MakeDamage()
         {
             // A count of -1 is never decremented.
-            if (ammo != -1)
+            if (Ammo != -1)
                 ammo--;
 
             OnShot?.Invoke();
@@ -64,7 +64,7 @@ namespace Melretec.EKP
                 SpawnBullet(direction * speed + Inertia);
 
             // Stop repeating once the last round has been fired.
-            if (ammo == 0)
+            if (Ammo == 0)
                 Stop();
         }
 

@@ -185,7 +185,7 @@ namespace Melretec.EKP
         
         protected override void MakeDamage()
         {
-            if (ammo != -1)
+            if (Ammo != -1)
                 ammo--;
 
             // Damage goes to whatever the latest beam update found. Ammo is spent even when
@@ -193,7 +193,7 @@ namespace Melretec.EKP
             if (damageTakerTarget != null)
                 HandleAttack(damageTakerTarget);
 
-            if (ammo == 0)
+            if (Ammo == 0)
                 Stop();
         }
 
