@@ -92,9 +92,10 @@ namespace Melretec.EKP
                         contactVFX.Clear();
                     }
                     UpdateLineRenderer();
-                    // Changes by 1/0.15 per second of accumulated delta, so a full fade takes
-                    // about 0.15 s.
-                    lineRendererLerp -= Time.deltaTime / 0.15f;
+                    // Changes by 1/0.15 per second, once a frame (not again in FixedUpdate), so a
+                    // full fade takes about 0.15 s.
+                    if (!Time.inFixedTimeStep)
+                        lineRendererLerp -= Time.deltaTime / 0.15f;
                     lineRendererLerp = Mathf.Clamp01(lineRendererLerp);
                 }
                 return;
@@ -106,7 +107,8 @@ namespace Melretec.EKP
                 contactVFX.Play();
             
             UpdateLineRenderer();
-            lineRendererLerp += Time.deltaTime / 0.15f;
+            if (!Time.inFixedTimeStep)
+                lineRendererLerp += Time.deltaTime / 0.15f;
             lineRendererLerp = Mathf.Clamp01(lineRendererLerp);
         }
 
