@@ -208,11 +208,11 @@ namespace Melretec.EKP
         {
             base.OnValidate();
 
-            if (input is null) input = GetComponentInChildren<MechaInput>() ?? GetComponent<MechaInput>();
-            if (dashFieldOfView is null)
+            if (input == null) input = GetComponentInChildren<MechaInput>() ?? GetComponent<MechaInput>();
+            if (dashFieldOfView == null)
                 dashFieldOfView = GetComponentInChildren<FieldOfView>() ?? GetComponent<FieldOfView>();
 
-            if (shooter is null) shooter = GetComponentInChildren<MechaShooter>() ?? GetComponent<MechaShooter>();
+            if (shooter == null) shooter = GetComponentInChildren<MechaShooter>() ?? GetComponent<MechaShooter>();
         }
 
         public void ShootMissiles()
