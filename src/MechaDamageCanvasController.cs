@@ -98,6 +98,7 @@ namespace Melretec.EKP
                     alpha = 0f;
                 }
                 
+                pixelsPerUnitTarget = 1f;
                 pixelsPerUnit = 1f;
             }
 
