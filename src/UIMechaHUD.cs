@@ -51,11 +51,13 @@ namespace Melretec.EKP
 
         private bool _shaking;
         private bool checkShield;
+        private bool _started;
         private Vector3 _velocity;
         private Vector3 MechaVelocity => !MechaController.Instance ? Vector3.zero : MechaController.Instance.Physics.CurrentVelocity;
 
         private void Start()
         {
+            _started = true;
             MechaController.Instance.TakeDamageState.OnStart += MechaOnTakeDamageStart;
             MechaController.Instance.DieState.OnStart += MechaOnTakeDamageStart;
             MechaController.Instance.LandState.OnStart += MechaOnLandStart;
@@ -69,6 +71,14 @@ namespace Melretec.EKP
             // weapon and missile state.
             MechaOnSwitchWeapon();
             MechaOnMissilesUpdate();
+        }
+
+        /// <summary>
+        /// Start adds the handlers the first time; a later enable adds back what OnDisable removed.
+        /// </summary>
+        private void OnEnable()
+        {
+            if (_started) Start();
         }
 
         private void OnDisable()
