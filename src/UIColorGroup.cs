@@ -15,6 +15,7 @@ namespace Melretec.EKP
         
         private Graphic[] _graphics;
         private Color[] _originalColors;
+        private Coroutine _flicker;
 
         private void Awake()
         {
@@ -24,7 +25,15 @@ namespace Melretec.EKP
 
         public void InterpolateColor(float duration, float rate)
         {
-            StartCoroutine(InterpolateColorForTime(duration, rate));
+            // A flicker still running is stopped and its colours put back first, so the new one
+            // does not read tinted colours as the originals.
+            if (_flicker != null)
+            {
+                StopCoroutine(_flicker);
+                ResetColors();
+            }
+
+            _flicker = StartCoroutine(InterpolateColorForTime(duration, rate));
         }
 
         public void SetColor(Color color)
@@ -59,6 +68,7 @@ namespace Melretec.EKP
             }
             
             ResetColors();
+            _flicker = null;
         }
 
         private void RefreshOriginalColors()
