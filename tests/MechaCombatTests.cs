@@ -120,6 +120,24 @@ namespace Melretec.EKP.Tests
         }
 
         [Fact]
+        public void P11_TheHudFollowsHitsAfterBeingReEnabledAndItsFlickersEndOnItsColours()
+        {
+            var mecha = NewGame();
+            var hud = Object.FindObjectOfType<UIMechaHUD>();
+            var healthBar = GameObject.Find("HealthBar");
+            hud.gameObject.SetActive(false);
+            Engine.Step();
+            hud.gameObject.SetActive(true);
+            Hit(mecha, 30);
+            Engine.RunFor(0.2f);
+            // Killed while the first flicker still runs.
+            Hit(mecha, 1, DamageType.InstantDeath);
+            Engine.RunFor(2f);
+            Assert.Equal(0f, healthBar.GetComponent<UIProgressBar>().Progress);
+            Assert.Equal(Color.green, healthBar.transform.Find("Fill").GetComponent<UnityEngine.UI.Image>().color);
+        }
+
+        [Fact]
         public void P8_InstantDeathPassesGuard()
         {
             var mecha = NewGame();
