@@ -79,6 +79,8 @@ namespace Melretec.EKP
             {
                 rectTransform = GetComponent<RectTransform>();
                 useRectTransform = rectTransform != null;
+                // The place before the first shake, which every shake offsets and returns to.
+                if (useRectTransform) _anchoredPosition = rectTransform.anchoredPosition;
             }
 
 
@@ -105,10 +107,10 @@ namespace Melretec.EKP
 
                 yield return null;
 
-                // UI elements are moved by anchoredPosition, which ignores center; other objects
-                // are offset from center in world space.
+                // UI elements are offset from their anchored position, which ignores center; other
+                // objects are offset from center in world space.
                 if (useRectTransform)
-                    rectTransform.anchoredPosition = offset;
+                    rectTransform.anchoredPosition = _anchoredPosition + offset;
                 else
                     transform.position = center + (Vector3) offset;
             }
@@ -141,6 +143,7 @@ namespace Melretec.EKP
         #region Private Fields
 
         private RectTransform rectTransform;
+        private Vector2 _anchoredPosition;
         private Vector3 _velocity;
 
         #endregion

@@ -151,6 +151,14 @@ namespace Melretec.EKP.Tests
             Assert.NotEqual(start, shaker.transform.position);
             Assert.True(RunUntil(() => done));
             Assert.Equal(center.position, shaker.transform.position);
+
+            // The sine shake of the HUD, placed off its anchor, ends where it was.
+            var hud = (RectTransform)shaker.transform;
+            hud.anchoredPosition = new Vector2(-300f, 200f);
+            done = false;
+            shaker.ShakeSin(center.position).OnComplete(() => done = true);
+            Assert.True(RunUntil(() => done));
+            Assert.Equal(new Vector2(-300f, 200f), hud.anchoredPosition);
         }
 
         [Fact]
