@@ -130,11 +130,11 @@ namespace Melretec.EKP
         protected virtual void OnValidate()
         {
             physics ??= GetComponent<BaseEntityPhysics>();
-            stats ??= GetComponentInChildren<BaseEntityStats>() ?? GetComponent<BaseEntityStats>();
-            hitBox ??= GetComponentInChildren<HitBox>() ?? GetComponent<HitBox>();
-            hurtBox ??= GetComponentInChildren<HurtBox>() ?? GetComponent<HurtBox>();
-            damageHandler ??= GetComponentInChildren<EntityDamageHandler>() ?? GetComponent<EntityDamageHandler>(); 
-            visual ??= GetComponentInChildren<BaseEntityVisual>() ?? GetComponent<BaseEntityVisual>();
+            if (!stats) stats = GetComponentInChildren<BaseEntityStats>() ?? GetComponent<BaseEntityStats>();
+            if (!hitBox) hitBox = GetComponentInChildren<HitBox>() ?? GetComponent<HitBox>();
+            if (!hurtBox) hurtBox = GetComponentInChildren<HurtBox>() ?? GetComponent<HurtBox>();
+            if (!damageHandler) damageHandler = GetComponentInChildren<EntityDamageHandler>() ?? GetComponent<EntityDamageHandler>(); 
+            if (!visual) visual = GetComponentInChildren<BaseEntityVisual>() ?? GetComponent<BaseEntityVisual>();
         }
     }
 }

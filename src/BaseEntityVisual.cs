@@ -76,7 +76,7 @@ namespace Melretec.EKP
 
         protected virtual void OnValidate()
         {
-            animator ??= GetComponentInChildren<Animator>() ?? GetComponent<Animator>();
+            if (!animator) animator = GetComponentInChildren<Animator>() ?? GetComponent<Animator>();
             controller ??= GetComponentInParent<BaseEntityController>() ?? GetComponent<BaseEntityController>();
         }
 

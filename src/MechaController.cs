@@ -208,11 +208,11 @@ namespace Melretec.EKP
         {
             base.OnValidate();
 
-            if (input is null) input = GetComponentInChildren<MechaInput>() ?? GetComponent<MechaInput>();
-            if (dashFieldOfView is null)
+            if (!input) input = GetComponentInChildren<MechaInput>() ?? GetComponent<MechaInput>();
+            if (!dashFieldOfView)
                 dashFieldOfView = GetComponentInChildren<FieldOfView>() ?? GetComponent<FieldOfView>();
 
-            if (shooter is null) shooter = GetComponentInChildren<MechaShooter>() ?? GetComponent<MechaShooter>();
+            if (!shooter) shooter = GetComponentInChildren<MechaShooter>() ?? GetComponent<MechaShooter>();
         }
 
         public void ShootMissiles()
