@@ -46,10 +46,12 @@ namespace Melretec.EKP
             if (!delayedProgressBarImage)
                 return;
 
-            // Increases snap the delayed bar up at once. Decreases tween it down over delayTime,
-            // so going from 0.8 to 0.5 shows a trailing 0.3 segment that shrinks.
+            // Increases snap the delayed bar up at once, ending a tween down still running.
+            // Decreases tween it down over delayTime, so going from 0.8 to 0.5 shows a trailing 0.3
+            // segment that shrinks.
             if (Progress > delayedProgressBarImage.fillAmount)
             {
+                delayedProgressBarImage.DOKill();
                 delayedProgressBarImage.fillAmount = Progress;
             }
             else

@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): the tweens the game starts (Image.DOFillAmount,
-// Transform.DOPunchPosition) and SetEase. Tweens run on the host's frames: a hidden runner object
+// Transform.DOPunchPosition), SetEase and DOKill. Tweens run on the host's frames: a hidden runner object
 // ("[DOTween]", kept across scene loads) advances them in its Update by Time.deltaTime. A tween takes
 // its start value on its first update, ends exactly at its end value and is then dropped; a tween
 // whose target was destroyed is dropped. Engine.Reset drops them all.
@@ -122,6 +122,9 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        /// <summary>Drops the tweens of this target where they are; the number dropped.</summary>
+        public static int DOKill(this Component target) => DOTween.Kill(target);
+
         /// <summary>
         /// Shakes the local position along punch and back: about vibrato × duration swings (2 at least)
         /// that shrink to nothing, the backswings scaled by elasticity; it ends at the start position.
@@ -166,6 +169,8 @@ namespace DG.Tweening
             Tweens.Add(tween);
             return tween;
         }
+
+        internal static int Kill(Object target) => Tweens.RemoveAll(t => t.Target == target);
 
         private sealed class Runner : MonoBehaviour
         {
