@@ -66,9 +66,9 @@ namespace Melretec.EKP
 
         void Start()
         {
-            // The starting value counts as already applied, so the controls keep their own states
-            // until the setting first changes.
-            _previousInteractable = interactable;
+            // The controls start interactable, as Unity's do, so a group set to false turns them
+            // off on the first Refresh; a group set to true leaves their own states.
+            _previousInteractable = true;
         }
 
         void Update()
