@@ -69,7 +69,7 @@ namespace Melretec.EKP
         public override void FixedUpdate()
         {
             base.FixedUpdate();
-            UpdatePosition();
+            // The position advances in LateUpdate alone, once a frame.
         }
 
         private void UpdatePosition()

@@ -69,6 +69,13 @@ namespace Melretec.EKP.Tests
             var start = boss.transform.position;
             Engine.RunFor(0.5f);
             Assert.NotEqual(start, boss.transform.position);
+            // At each point it reaches it pauses 2 s.
+            var last = Vector3.zero;
+            float Shift() { var was = last; last = boss.transform.position; return Vector3.Distance(was, last); }
+            Assert.True(RunUntil(() => Shift() < 0.001f && Time.deltaTime > 0f, 8f));
+            float stop = Time.time;
+            Assert.True(RunUntil(() => Shift() >= 0.001f, 3f));
+            Assert.InRange(Time.time - stop, 1.9f, 2.1f);
 
             Hit(boss.Saws[0], 20);
             Assert.Same(boss.WaitingState, StateOf(boss));
