@@ -225,7 +225,9 @@ namespace Melretec.EKP
         IEnumerator StartEnumerator()
         {
             yield return new WaitForEndOfFrame();
-            EvaluateUnawareBehaviour();
+            // A drone that noticed the player in its first frame stays aware.
+            if (!isAware)
+                EvaluateUnawareBehaviour();
         }
     }
 }

@@ -1,3 +1,4 @@
+using Play;
 using Stubs;
 using UnityEngine;
 using Xunit;
@@ -36,6 +37,11 @@ namespace Melretec.EKP.Tests
             Assert.True(RunUntil(() => StateOf(drone) == drone.MeleeAnticipationState, 3f));
             drone.HandleDamage(new AttackInfo { Attacker = mecha.transform, DamageAmount = 5, DamageType = DamageType.Melee });
             Assert.Same(drone.StunState, StateOf(drone));
+
+            // A drone that comes in sight of the mecha notices it at once.
+            CentryController spawned = null;
+            Engine.Build(() => spawned = CentryPrefab.Build("SpawnedCentry", mecha.transform.position + new Vector3(3f, 2f), gun: false));
+            Assert.True(RunUntil(() => StateOf(spawned) == spawned.ChaseState, 1f));
         }
 
         [Fact]
