@@ -29,6 +29,7 @@ namespace Melretec.EKP
         public override void Start()
         {
             lerpTime = 0f;
+            hitTarget = false;
             physics.CurrentVelocity = Vector3.zero;
             controller.NewVisual.CrossFade(controller.NewVisual.Clips.MeleeHash, 0);
             duration = controller.NewVisual.Clips.MeleeLength;

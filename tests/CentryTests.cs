@@ -38,6 +38,17 @@ namespace Melretec.EKP.Tests
             drone.HandleDamage(new AttackInfo { Attacker = mecha.transform, DamageAmount = 5, DamageType = DamageType.Melee });
             Assert.Same(drone.StunState, StateOf(drone));
 
+            // A kamikaze's strike that hit but was cut short leaves its next strike, at nothing, whole.
+            drone.Brain.Set("isKamikaze", true);
+            drone.transform.position = mecha.Center;
+            drone.StateMachine.ChangeState(drone.MeleeAnimationState);
+            Engine.RunFor(0.05f);
+            drone.HandleDamage(new AttackInfo { Attacker = mecha.transform, DamageAmount = 5, DamageType = DamageType.Melee });
+            drone.transform.position = mecha.Center + new Vector2(0f, 5f);
+            drone.StateMachine.ChangeState(drone.MeleeAnimationState);
+            Engine.RunFor(0.3f);
+            Assert.Same(drone.MeleeAnimationState, StateOf(drone));
+
             // A drone that comes in sight of the mecha notices it at once.
             CentryController spawned = null;
             Engine.Build(() => spawned = CentryPrefab.Build("SpawnedCentry", mecha.transform.position + new Vector3(3f, 2f), gun: false));
