@@ -45,12 +45,12 @@ namespace Melretec.EKP
         /// </summary>
         private void Awake()
         {
+            StateMachine = new StateMachine();
+
             HiddenState = new Boss3DrillHiddenState(this);
             AnticipationState = new Boss3DrillAnticipationState(this);
             AttackState = new Boss3DrillAttackState(this);
             EjectState = new Boss3DrillEjectState(this);
-
-            StateMachine = new StateMachine();
         }
 
         private void Start()

@@ -65,12 +65,12 @@ namespace Melretec.EKP
         #region MonobehaviourMethods
         private void Awake()
         {
+            StateMachine = new StateMachine();
+
             HiddenState = new Boss3SawHiddenState(this);
             AnticipationState = new Boss3SawAnticipationState(this);
             MovingState = new Boss3SawMovingState(this);
             ComingBackState = new Boss3SawComingBackState(this);
-
-            StateMachine = new StateMachine();
         }
 
         /// <summary>
