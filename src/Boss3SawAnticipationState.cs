@@ -21,6 +21,7 @@ namespace Melretec.EKP
             controller.Rigidbody.isKinematic = true;
             controller.PhysicsCollider.enabled = false;
             controller.Angle = 0;
+            lerpAngle = 0;
             controller.transform.localScale = Vector3.one;
         }
 
