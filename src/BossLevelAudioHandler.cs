@@ -35,8 +35,10 @@ namespace Melretec.EKP
             // destroyed component.
             if (musicInstance.isValid()) musicInstance.setCallback(null);
             if (alarmInstance.isValid()) alarmInstance.setCallback(null);
-            // Only the current instance is stopped and released here.
+            // The current instance is stopped and released here, and the music too, which is
+            // still unstarted while the alarm is current.
             StopInstance(currentInstance);
+            StopMusic();
             GameManager.Instance.OnStateChanged -= OnGameStateChanged;
         }
 
