@@ -18,6 +18,8 @@ namespace Melretec.EKP.Tests
             var mecha = NewGame();
             var drone = Drone("MeleeCentry");
             Assert.Same(drone.IdleState, StateOf(drone));
+            // It woke parked, asking its animator for the stand-by clip by its hash.
+            Assert.True(drone.GetComponentInChildren<Animator>().GetBool(Animator.StringToHash("StandBy")));
             // The tall wall hides the mecha from a drone close behind it.
             drone.transform.position = new Vector3(14.5f, 2.5f);
             mecha.transform.position = new Vector3(10f, 0f);
@@ -70,6 +72,12 @@ namespace Melretec.EKP.Tests
             Assert.True(RunUntil(() => StateOf(drone) == drone.RangeAttackState, 4f));
             drone.HandleDamage(new AttackInfo { DamageAmount = 5, DamageType = DamageType.Bullet, HitDirection = Vector2.right });
             Assert.Same(drone.KnockbackState, StateOf(drone));
+            Assert.False(drone.Weapon.IsActive);
+
+            // A continuous gun, which only the attack stops, stops too when a hit ends the attack.
+            drone.Weapon.Set("isOneShot", false);
+            Assert.True(RunUntil(() => StateOf(drone) == drone.RangeAttackState, 4f));
+            drone.HandleDamage(new AttackInfo { DamageAmount = 5, DamageType = DamageType.Bullet, HitDirection = Vector2.right });
             Assert.False(drone.Weapon.IsActive);
         }
 
