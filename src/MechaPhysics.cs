@@ -89,17 +89,17 @@ public sealed class MechaPhysics : BaseEntityPhysics
 	public void CheckGround()
 	{
 		Vector2 position = rigidbody.position;
-		Vector2 vector = position + Vector2.up * NewSettings.GroundRaycastDistance;
+		Vector2 rayOrigin = position + Vector2.up * NewSettings.GroundRaycastDistance;
 		float averageGroundPosition = 0f;
-		short num = 0;
+		short hitCount = 0;
 		void GroundRaycast(Vector2 origin, float distance)
 		{
-			RaycastHit2D raycastHit2D = Physics2D.Raycast(origin, Vector2.down, distance, NewSettings.GroundLayer);
-			if ((bool)raycastHit2D)
+			RaycastHit2D hit = Physics2D.Raycast(origin, Vector2.down, distance, NewSettings.GroundLayer);
+			if (hit)
 			{
-				Debug.DrawRay(origin, Vector3.down * raycastHit2D.distance, Color.green);
-				num++;
-				averageGroundPosition += raycastHit2D.point.y;
+				Debug.DrawRay(origin, Vector3.down * hit.distance, Color.green);
+				hitCount++;
+				averageGroundPosition += hit.point.y;
 			}
 			else
 			{
@@ -108,18 +108,18 @@ public sealed class MechaPhysics : BaseEntityPhysics
 		}
 		// The centre ray reaches farther than the side rays, so ground is still found beneath a
 		// narrow edge.
-		GroundRaycast(vector, NewSettings.GroundRaycastDistance * 1.5f);
-		GroundRaycast(vector + Vector2.right * NewSettings.GroundHorizontalOffset, NewSettings.GroundRaycastDistance * 1.2f);
-		GroundRaycast(vector + Vector2.left * NewSettings.GroundHorizontalOffset, NewSettings.GroundRaycastDistance * 1.2f);
+		GroundRaycast(rayOrigin, NewSettings.GroundRaycastDistance * 1.5f);
+		GroundRaycast(rayOrigin + Vector2.right * NewSettings.GroundHorizontalOffset, NewSettings.GroundRaycastDistance * 1.2f);
+		GroundRaycast(rayOrigin + Vector2.left * NewSettings.GroundHorizontalOffset, NewSettings.GroundRaycastDistance * 1.2f);
 		CoyoteTimer -= Time.fixedDeltaTime;
 		GroundedGraceTimer -= Time.fixedDeltaTime;
-		if (num > 0)
+		if (hitCount > 0)
 		{
 			GroundedGraceTimer = NewSettings.GroundedGraceTime;
 			rigidbody.gravityScale = 0f;
 			ResetVerticalVelocity();
 			// Example: hits at y = 2.0 and 2.2 place the body at y = 2.1.
-			position.y = averageGroundPosition / (float)num;
+			position.y = averageGroundPosition / hitCount;
 			rigidbody.position = position;
 		}
 		// Gravity returns only after the grace time has run out with no ground hits, so short gaps
@@ -159,10 +159,10 @@ public sealed class MechaPhysics : BaseEntityPhysics
 	{
 		Vector2 position = rigidbody.position;
 		Vector2 normalAverage = Vector2.zero;
-		float wallDistance = NewSettings.WallRaycastDistance;
-		float wallDistance2 = wallDistance;
-		IsTouchingWallUp = FindWall(position + Vector2.up * NewSettings.WallUpperOriginOffset, ref wallDistance, ref normalAverage);
-		IsTouchingWallDown = FindWall(position + Vector2.up * NewSettings.WallLowerOriginOffset, ref wallDistance2, ref normalAverage);
+		float upperWallDistance = NewSettings.WallRaycastDistance;
+		float lowerWallDistance = upperWallDistance;
+		IsTouchingWallUp = FindWall(position + Vector2.up * NewSettings.WallUpperOriginOffset, ref upperWallDistance, ref normalAverage);
+		IsTouchingWallDown = FindWall(position + Vector2.up * NewSettings.WallLowerOriginOffset, ref lowerWallDistance, ref normalAverage);
 		WallCoyoteTimer -= Time.fixedDeltaTime;
 		WallTouchingDirection = HorizontalDirection;
 		if (IsTouchingWallUp || IsTouchingWallDown)
@@ -234,7 +234,7 @@ public sealed class MechaPhysics : BaseEntityPhysics
 	public void UpdateHorizontalDirection()
 	{
 		// With zero input the facing direction keeps its last value.
-		if (!(_input.Direction.x == 0f))
+		if (_input.Direction.x != 0f)
 		{
 			PreviousHorizontalDirection = HorizontalDirection;
 			HorizontalDirection = Mathf.Sign(_input.Direction.x);
@@ -276,12 +276,12 @@ public sealed class MechaPhysics : BaseEntityPhysics
 
 	private bool FindWall(Vector2 origin, ref float wallDistance, ref Vector2 normalAverage)
 	{
-		RaycastHit2D raycastHit2D = Physics2D.Raycast(origin, Vector2.right * HorizontalDirection, NewSettings.WallRaycastDistance, NewSettings.WallLayer);
-		if ((bool)raycastHit2D)
+		RaycastHit2D hit = Physics2D.Raycast(origin, Vector2.right * HorizontalDirection, NewSettings.WallRaycastDistance, NewSettings.WallLayer);
+		if (hit)
 		{
-			Debug.DrawRay(origin, Vector3.right * (HorizontalDirection * raycastHit2D.distance), Color.green);
-			wallDistance = raycastHit2D.distance;
-			normalAverage += raycastHit2D.normal;
+			Debug.DrawRay(origin, Vector3.right * (HorizontalDirection * hit.distance), Color.green);
+			wallDistance = hit.distance;
+			normalAverage += hit.normal;
 			return true;
 		}
 		Debug.DrawRay(origin, Vector3.right * (HorizontalDirection * NewSettings.WallRaycastDistance), Color.red);
