@@ -71,18 +71,18 @@ public class MechaMissilesLauncher : MonoBehaviour
 			// Marks that a hold began, so a release fires only after a real hold.
 			started = true;
 			// Scans a fixed 10-unit radius around the mecha for targets on the target layers.
-			int num = Physics2D.OverlapCircleNonAlloc(base.transform.position, 10f, missilesTargetsColliders, missilesTargetLayerMask);
-			if (num > 0)
+			int colliderCount = Physics2D.OverlapCircleNonAlloc(transform.position, 10f, missilesTargetsColliders, missilesTargetLayerMask);
+			if (colliderCount > 0)
 			{
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < colliderCount; i++)
 				{
-					Vector3 vector = missilesTargetsColliders[i].transform.position - base.transform.position;
+					Vector3 toTarget = missilesTargetsColliders[i].transform.position - transform.position;
 					// A target counts as visible only if no obstacle lies on the straight line to
 					// it.
-					RaycastHit2D raycastHit2D = Physics2D.Raycast(base.transform.position, vector.normalized, vector.magnitude, missilesObstaclesLayerMask);
+					RaycastHit2D obstacleHit = Physics2D.Raycast(transform.position, toTarget.normalized, toTarget.magnitude, missilesObstaclesLayerMask);
 					// Targets are only ever added during a hold, never dropped, so one that leaves
 					// range or sight stays locked until the list is cleared.
-					if (!missilesTargets.Contains(missilesTargetsColliders[i].transform) && raycastHit2D.collider == null)
+					if (!missilesTargets.Contains(missilesTargetsColliders[i].transform) && obstacleHit.collider == null)
 					{
 						missilesTargets.Add(missilesTargetsColliders[i].transform);
 					}
@@ -136,14 +136,14 @@ public class MechaMissilesLauncher : MonoBehaviour
 	{
 		Ammo--;
 		this.OnUpdateAmmo?.Invoke();
-		List<Transform> list = new List<Transform>();
+		List<Transform> targetsSnapshot = new List<Transform>();
 		for (int i = 0; i < missilesTargets.Count; i++)
 		{
-			list.Add(missilesTargets[i]);
+			targetsSnapshot.Add(missilesTargets[i]);
 		}
 		missilesTargets.Clear();
 		mechaController.ShootMissiles();
-		StartCoroutine(ShootMissilesEnumerator(list));
+		StartCoroutine(ShootMissilesEnumerator(targetsSnapshot));
 	}
 
 	private System.Collections.IEnumerator ShootMissilesEnumerator(List<Transform> missilesTargets)
@@ -152,16 +152,16 @@ public class MechaMissilesLauncher : MonoBehaviour
 		yield return new WaitForSeconds(0.15f);
 		int count = missilesTargets.Count;
 		int index = 0;
-		Vector2 vector = new Vector2(-0.5f, 1f);
+		Vector2 launchDirection = new Vector2(-0.5f, 1f);
 		for (int i = 0; i < 4; i++)
 		{
 			// Spreads the four launch directions from x = -0.5 to 0.55 in steps of 0.35, each with
 			// up to 0.1 of random jitter, always pointing upward.
-			vector.x = -0.5f + 0.35f * (float)i + Random.Range(-0.1f, 0.1f);
-			GameObject gameObject = ObjectPoolerManager.Spawn(missilePoolTag, base.transform.position, Quaternion.identity);
-			gameObject.transform.right = vector.normalized;
-			Missile component = gameObject.GetComponent<Missile>();
-			if (component != null)
+			launchDirection.x = -0.5f + 0.35f * i + Random.Range(-0.1f, 0.1f);
+			GameObject missileObject = ObjectPoolerManager.Spawn(missilePoolTag, transform.position, Quaternion.identity);
+			missileObject.transform.right = launchDirection.normalized;
+			Missile missile = missileObject.GetComponent<Missile>();
+			if (missile != null)
 			{
 				Transform missileTarget = null;
 				// Targets are assigned round-robin: with two targets the missiles go to 0, 1, 0,
@@ -178,7 +178,7 @@ public class MechaMissilesLauncher : MonoBehaviour
 						index = 0;
 					}
 				}
-				component.Drop(vector.normalized * 8f, missileTarget);
+				missile.Drop(launchDirection.normalized * 8f, missileTarget);
 			}
 		}
 	}
