@@ -75,9 +75,9 @@ namespace Melretec.EKP
                 lerp += Time.deltaTime / duration;
                 lerp = Mathf.Clamp01(lerp);
 
-                Vector3 a = target.position - rb.transform.position;
-                a.z = 0;
-                Vector3 targetDirection = a.normalized;
+                Vector3 toTarget = target.position - rb.transform.position;
+                toTarget.z = 0;
+                Vector3 targetDirection = toTarget.normalized;
                 Vector3 resultDirection = Vector3.Slerp(rb.transform.right, targetDirection, lerp * lerp);
 
                 // If the blended direction would point backward (dot below zero), the turn

@@ -89,12 +89,12 @@ namespace Melretec.EKP
             var poolDictionary =
                 _instance._poolDictionary; // It's easier to write poolDictionary than _instance._poolDictionary.
             // Returns null for an unknown tag.
-            if (!poolDictionary.TryGetValue(poolTag, out var coupletPool)) return null; // Doesn't exist.
+            if (!poolDictionary.TryGetValue(poolTag, out var pool)) return null; // Doesn't exist.
 
             // Round-robin: the oldest object is taken and queued again at the back. With size 3,
             // the fourth spawn reuses the first object even if it is still active. A pool of size
             // 0 throws here.
-            var spawnObject = coupletPool.Dequeue();
+            var spawnObject = pool.Dequeue();
             spawnObject.SetActive(true);
             spawnObject.transform.SetPositionAndRotation(position, rotation);
 
