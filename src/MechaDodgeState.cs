@@ -142,8 +142,8 @@ namespace Melretec.EKP
                 {
                     // With no horizontal input a grounded dodge ends in LandState; otherwise it
                     // goes straight to walking.
-                    var dodgeState = controller.Input.Direction.x == 0 ? (MechaState)controller.LandState : controller.WalkState;
-                    ChangeState(dodgeState, false);
+                    var nextState = controller.Input.Direction.x == 0 ? (MechaState)controller.LandState : controller.WalkState;
+                    ChangeState(nextState, false);
                 }
                 else
                 {

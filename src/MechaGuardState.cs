@@ -91,8 +91,8 @@ namespace Melretec.EKP
         public void ReleaseShield()
         {
             // The cast gives both branches of the conditional a common type.
-            var landState = physics.Grounded ? controller.IdleState : (MechaState)controller.FallState;
-            ChangeState(landState, false);
+            var nextState = physics.Grounded ? controller.IdleState : (MechaState)controller.FallState;
+            ChangeState(nextState, false);
         }
 
         public override void FixedUpdate()

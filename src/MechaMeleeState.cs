@@ -269,11 +269,11 @@ namespace Melretec.EKP
                 // Restores gravity, which HandleAttack zeroes for the pull.
                 physics.GravityScale = controller.NewSettings.GravityScale;
 
-                Vector2 speed = physics.CurrentVelocity;
+                Vector2 velocity = physics.CurrentVelocity;
                 // Only caps downward speed at MeleeMaxFallSpeed; upward speed is left as is.
-                speed.y = Mathf.Clamp(speed.y, controller.NewSettings.MeleeMaxFallSpeed, float.MaxValue);
+                velocity.y = Mathf.Clamp(velocity.y, controller.NewSettings.MeleeMaxFallSpeed, float.MaxValue);
 
-                physics.UpdateSpeed(speed, false);
+                physics.UpdateSpeed(velocity, false);
             }
         }
 
