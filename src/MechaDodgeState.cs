@@ -175,7 +175,7 @@ namespace Melretec.EKP
             {
                 velocity.x = groundedSpeed * physics.HorizontalDirection;
 
-                if (velocity.y > controller.NewSettings.MaxFallSpeed && velocity.y < -(1))
+                if (velocity.y > controller.NewSettings.MaxFallSpeed && velocity.y < -1)
                 {
                     physics.AddForce(Vector2.up * (physics.GravityScaled * physics.Mass), ForceMode2D.Force);
                     velocity = physics.CurrentVelocity;

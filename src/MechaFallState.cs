@@ -137,7 +137,7 @@ namespace Melretec.EKP
             float maxFallVelocity = input.HoldingLock ? controller.NewSettings.AimMaxFallSpeed : controller.NewSettings.MaxFallSpeed;
 
             //Add extra gravity force (it doesn't vary with the object mass)
-            if (physics.CurrentVelocity.y < -(1) && velocity.y > maxFallVelocity)
+            if (physics.CurrentVelocity.y < -1 && velocity.y > maxFallVelocity)
             {
                 // Applied only while descending faster than 1 and not yet at the cap.
                 physics.AddForce(Vector2.up * (physics.GravityScaled * physics.Mass), ForceMode2D.Force);

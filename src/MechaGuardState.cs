@@ -118,7 +118,7 @@ namespace Melretec.EKP
                     ? controller.NewSettings.AimMaxFallSpeed
                     : controller.NewSettings.MaxFallSpeed;
 
-                if (physics.CurrentVelocity.y < -(1) && velocity.y > maxFallVelocity)
+                if (physics.CurrentVelocity.y < -1 && velocity.y > maxFallVelocity)
                 {
                     physics.AddForce(Vector2.up * (physics.GravityScaled * physics.Mass), ForceMode2D.Force);
                     velocity = physics.CurrentVelocity;

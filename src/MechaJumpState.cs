@@ -175,7 +175,7 @@ namespace Melretec.EKP
                     // After 0.1 s, releasing jump applies the extra force every step, so jump
                     // height depends on hold time. && binds tighter than ||.
                     if (!input.HoldingJump ||
-                        physics.CurrentVelocity.y < -(1) && physics.CurrentVelocity.y > maxFallVelocity)
+                        physics.CurrentVelocity.y < -1 && physics.CurrentVelocity.y > maxFallVelocity)
                     {
                         physics.AddForce(Vector2.up * (physics.GravityScaled * physics.Mass), ForceMode2D.Force);
                     }
