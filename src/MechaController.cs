@@ -236,7 +236,7 @@ namespace Melretec.EKP
         /// </summary>
         private System.Collections.IEnumerator ShieldRecoveryEnumerator()
         {
-            Stats.ShieldRecoveryLerp = (float)Stats.CurrentShield / (float)Stats.MaxShield;
+            Stats.ShieldRecoveryLerp = (float)Stats.CurrentShield / Stats.MaxShield;
             float duration = 5f;
             float time = Stats.ShieldRecoveryLerp * duration;
             while (Stats.ShieldRecoveryLerp < 1f)
