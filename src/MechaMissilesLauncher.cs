@@ -88,17 +88,17 @@ public class MechaMissilesLauncher : MonoBehaviour
 					}
 				}
 				int count = missilesTargets.Count;
-				for (int j = 0; j < targetIndicators.Length; j++)
+				for (int i = 0; i < targetIndicators.Length; i++)
 				{
 					// Indicators beyond the locked count, or over a destroyed target, are hidden.
-					if (j < count && missilesTargets[j] != null)
+					if (i < count && missilesTargets[i] != null)
 					{
-						targetIndicators[j].gameObject.SetActive(value: true);
-						targetIndicators[j].position = missilesTargets[j].position;
+						targetIndicators[i].gameObject.SetActive(true);
+						targetIndicators[i].position = missilesTargets[i].position;
 					}
 					else
 					{
-						targetIndicators[j].gameObject.SetActive(value: false);
+						targetIndicators[i].gameObject.SetActive(false);
 					}
 				}
 			}
@@ -106,9 +106,9 @@ public class MechaMissilesLauncher : MonoBehaviour
 			{
 				// With nothing in range the whole lock list is discarded.
 				missilesTargets.Clear();
-				for (int k = 0; k < targetIndicators.Length; k++)
+				for (int i = 0; i < targetIndicators.Length; i++)
 				{
-					targetIndicators[k].gameObject.SetActive(value: false);
+					targetIndicators[i].gameObject.SetActive(false);
 				}
 			}
 		}
@@ -118,9 +118,9 @@ public class MechaMissilesLauncher : MonoBehaviour
 			{
 				return;
 			}
-			for (int l = 0; l < targetIndicators.Length; l++)
+			for (int i = 0; i < targetIndicators.Length; i++)
 			{
-				targetIndicators[l].gameObject.SetActive(value: false);
+				targetIndicators[i].gameObject.SetActive(false);
 			}
 			// Release fires even with no locked targets; the missiles then fly without a target.
 			ShootMissiles();
