@@ -91,8 +91,8 @@ namespace Melretec.EKP
         public void ReleaseShield()
         {
             // The cast gives both branches of the conditional a common type.
-            var landState = physics.Grounded ? controller.IdleState : (MechaState)controller.FallState;
-            ChangeState(landState, false);
+            var nextState = physics.Grounded ? controller.IdleState : (MechaState)controller.FallState;
+            ChangeState(nextState, false);
         }
 
         public override void FixedUpdate()
@@ -118,7 +118,7 @@ namespace Melretec.EKP
                     ? controller.NewSettings.AimMaxFallSpeed
                     : controller.NewSettings.MaxFallSpeed;
 
-                if (physics.CurrentVelocity.y < -(1) && velocity.y > maxFallVelocity)
+                if (physics.CurrentVelocity.y < -1 && velocity.y > maxFallVelocity)
                 {
                     physics.AddForce(Vector2.up * (physics.GravityScaled * physics.Mass), ForceMode2D.Force);
                     velocity = physics.CurrentVelocity;
