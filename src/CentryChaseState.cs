@@ -131,11 +131,11 @@ namespace Melretec.EKP
             {
                 // Casts a circle three quarters the hitbox radius toward the mecha to check the
                 // melee line is clear.
-                int size = Physics2D.CircleCastNonAlloc(controller.Center, controller.HitBox.Radius * 0.75f, targetDirection, obstacleResults, targetDirection.magnitude, controller.NewSettings.ObstacleLayer);
-                if (size > 0)
+                int hitCount = Physics2D.CircleCastNonAlloc(controller.Center, controller.HitBox.Radius * 0.75f, targetDirection, obstacleResults, targetDirection.magnitude, controller.NewSettings.ObstacleLayer);
+                if (hitCount > 0)
                 {
                     obstacleFound = false;
-                    for (int i = 0; i < size; i++)
+                    for (int i = 0; i < hitCount; i++)
                     {
                         // Hits at or beyond the mecha's distance minus the hitbox radius are
                         // ignored, so geometry behind the mecha does not block.

@@ -82,9 +82,9 @@ namespace Melretec.EKP
 
             // Only a melee hit during either anticipation interrupts the attack with a stun;
             // ranged hits fall through to hit stop or knockback.
-            bool state = StateMachine.CurrentState == MeleeAnticipationState || StateMachine.CurrentState == RangeAttackAnticipationState;
+            bool isAnticipating = StateMachine.CurrentState == MeleeAnticipationState || StateMachine.CurrentState == RangeAttackAnticipationState;
             // if already on antecipation (melee or range attack) and incoming damage is melee, enter the stun state
-            if (info.DamageType == DamageType.Melee && state)
+            if (info.DamageType == DamageType.Melee && isAnticipating)
             {
                 StateMachine.ChangeState(StunState);
                 return default;

@@ -42,10 +42,10 @@ namespace Melretec.EKP
         {
             stateTime += Time.deltaTime;
             // With a 2 second death clip the explosion plays after 0.5 seconds.
-            float realDuration = duration * 0.25f;
+            float explosionTime = duration * 0.25f;
 
             // The flag keeps the explosion to a single play per death.
-            if (stateTime > realDuration && !explode)
+            if (stateTime > explosionTime && !explode)
             {
                 explode = true;
                 controller.NewVisual.PlayExplosionVFX(controller.Center, Quaternion.identity);

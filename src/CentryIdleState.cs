@@ -53,11 +53,11 @@ namespace Melretec.EKP
             // about one second.
             physics.CurrentVelocity = force;
             timer += Time.deltaTime;
-            float dot = Mathf.Cos((timer * idleSpeed) + (Mathf.PI / 2));
+            float cosine = Mathf.Cos((timer * idleSpeed) + (Mathf.PI / 2));
 
             // Near the horizontal ends of the loop the cosine magnitude passes 0.75, where the
             // drone turns around.
-            if (Mathf.Abs(dot) >= 0.75f)
+            if (Mathf.Abs(cosine) >= 0.75f)
             {
                 // The flag limits the turn to one per end; it clears once the drone leaves the end
                 // zone.

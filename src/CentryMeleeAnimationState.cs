@@ -50,9 +50,9 @@ namespace Melretec.EKP
             // strike is visible first.
             if (hitTarget && controller.Brain.IsKamikaze && lerpTime >= 0.25f)
             { 
-                    var a = controller.transform.rotation.eulerAngles;
+                    var eulerAngles = controller.transform.rotation.eulerAngles;
                     // The explosion is turned a quarter turn from the drone's heading.
-                    controller.NewVisual.PlayExplosionVFX(controller.Center, Quaternion.Euler(0, 0, a.z +90));
+                    controller.NewVisual.PlayExplosionVFX(controller.Center, Quaternion.Euler(0, 0, eulerAngles.z +90));
 
                     controller.DieState.SetDamageType(DamageType.InstantDeath);
                     controller.StateMachine.ChangeState(controller.DieState);

@@ -90,8 +90,8 @@ namespace Melretec.EKP
             { 
                 if(controller.Brain.IsKamikaze)
                 {
-                    var a = controller.transform.rotation.eulerAngles;
-                    controller.NewVisual.PlayExplosionVFX(controller.Center, Quaternion.Euler(0,0,a.z + 90));
+                    var eulerAngles = controller.transform.rotation.eulerAngles;
+                    controller.NewVisual.PlayExplosionVFX(controller.Center, Quaternion.Euler(0,0,eulerAngles.z + 90));
                     controller.DieState.SetDamageType(DamageType.InstantDeath);
                     controller.StateMachine.ChangeState(controller.DieState);
                 }
