@@ -31,8 +31,7 @@ namespace Melretec.EKP
             if (lerp >= 1)
                 controller.Brain.OnDamageReceivedFinished();
 
-            float hitStopDuration = controller.NewSettings.HitStopDuration;
-            lerp += Time.deltaTime / hitStopDuration;
+            lerp += Time.deltaTime / controller.NewSettings.HitStopDuration;
         }
     }
 }

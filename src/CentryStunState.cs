@@ -31,8 +31,7 @@ namespace Melretec.EKP
             // reaches 1.
             if (lerp >= 1)
                 controller.Brain.OnDamageReceivedFinished(true);
-            float stunDuration = controller.NewSettings.StunDuration;
-            lerp += Time.deltaTime / stunDuration;
+            lerp += Time.deltaTime / controller.NewSettings.StunDuration;
         }
 
         public override string ToString()
