@@ -36,7 +36,7 @@ namespace Melretec.EKP
 
         public void HandleAttack(IDamageTaker damageTaker)
         {
-            attackInfo.HitDirection = (Vector2)controller.transform.right;
+            attackInfo.HitDirection = controller.transform.right;
             // The drill explodes only when the damage succeeds. Otherwise it keeps flying.
             if (damageTaker.TakeDamage(attackInfo).Success)
             {
