@@ -234,9 +234,9 @@ namespace Melretec.EKP
                 {
                     // Random.Range with ints excludes the maximum, so this yields 0 to 3, one of
                     // four power-ups.
-                    var powerups = Random.Range(0, 4);
+                    var powerupIndex = Random.Range(0, 4);
                     string powerup = ""; 
-                    switch (powerups)
+                    switch (powerupIndex)
                     {
                         case 0: powerup = "HeavyMachineGun"; break;
                         case 1: powerup = "Laser"; break;
