@@ -111,16 +111,16 @@ namespace Melretec.EKP
             if (this.shape == Shape.Box && this.boxSize.magnitude == 0f) return;
             if (this.shape == Shape.Circle && this.radius == 0f) return;
 
-            Transform parentTransform = transform;
+            Transform hitBoxTransform = transform;
             int count = this.shape == Shape.Box ?
                 Physics2D.OverlapBoxNonAlloc(
-                    parentTransform.position,
+                    hitBoxTransform.position,
                     this.boxSize,
-                    parentTransform.rotation.eulerAngles.z,
+                    hitBoxTransform.rotation.eulerAngles.z,
                     this._results,
                     this.targetLayerMask.value) :
                 Physics2D.OverlapCircleNonAlloc(
-                    parentTransform.position,
+                    hitBoxTransform.position,
                     this.radius,
                     this._results,
                     this.targetLayerMask.value);
