@@ -45,8 +45,8 @@ namespace Melretec.EKP
                     // platform lets this collider fall through.
                     slopeTopInteractor.RemoveLayerFromGroundMask(targetPlatform.layer);
 
-                    if (targetPlatform.TryGetComponent<BasicPlatform>(out BasicPlatform showTarget))
-                        showTarget.FallThrough(other);
+                    if (targetPlatform.TryGetComponent<BasicPlatform>(out BasicPlatform platform))
+                        platform.FallThrough(other);
                 }
                 
                 onConditionMet?.Invoke();
@@ -73,8 +73,8 @@ namespace Melretec.EKP
                 {
                     slopeTopInteractor.RemoveLayerFromGroundMask(targetPlatform.layer);
 
-                    if (targetPlatform.TryGetComponent<BasicPlatform>(out BasicPlatform showTarget))
-                        showTarget.FallThrough(other);
+                    if (targetPlatform.TryGetComponent<BasicPlatform>(out BasicPlatform platform))
+                        platform.FallThrough(other);
                 }
 
                 onConditionMet?.Invoke();
