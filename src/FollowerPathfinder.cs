@@ -123,14 +123,14 @@ namespace Melretec.EKP
         /// </summary>
         public void DisableStairTop()
         {
-            var ray = Physics2D.Raycast(controller.Center.position, Vector2.down, 2f, (int)settings.StairTopMask);
+            var hit = Physics2D.Raycast(controller.Center.position, Vector2.down, 2f, settings.StairTopMask);
 
             Debug.DrawRay(controller.Center.position, Vector2.down * 2, Color.white);
 
-            if (!ray) return;
+            if (!hit) return;
 
-            if (ray.collider.TryGetComponent(out BasicPlatform enemyOneWayPlatform))
-                enemyOneWayPlatform.FallThrough(_collider);
+            if (hit.collider.TryGetComponent(out BasicPlatform platform))
+                platform.FallThrough(_collider);
         }
 
         private void UpdateCurrentDirection()
@@ -138,8 +138,7 @@ namespace Melretec.EKP
             // Keeps the last direction while the path interpolator has no valid path.
             if (!_ai.interpolator.valid) return;
 
-            var normalized = (Vector2)(_ai.steeringTarget - transform.position).normalized;
-            Direction = normalized;
+            Direction = (_ai.steeringTarget - transform.position).normalized;
         }
 
         /// <summary>
@@ -259,13 +258,13 @@ namespace Melretec.EKP
 
         private RaycastHit2D GroundRaycast(Vector2 origin, float rayDistance, ref int hitCounter, ref float positionAccumulator)
         {
-            RaycastHit2D hitPosition = Physics2D.Raycast(origin, Vector2.down, rayDistance, (int)groundMask);
+            RaycastHit2D hit = Physics2D.Raycast(origin, Vector2.down, rayDistance, groundMask);
 
-            if (hitPosition)
+            if (hit)
             {
-                Debug.DrawRay(origin, Vector3.down * hitPosition.distance, Color.green);
+                Debug.DrawRay(origin, Vector3.down * hit.distance, Color.green);
                 hitCounter += 1;
-                positionAccumulator += hitPosition.point.y;
+                positionAccumulator += hit.point.y;
             }
             else
             {
@@ -273,7 +272,7 @@ namespace Melretec.EKP
             }
 
 
-            return hitPosition;
+            return hit;
         }
 
         /// <summary>
@@ -287,7 +286,7 @@ namespace Melretec.EKP
                 0,
                 Vector2.down,
                 0,
-                (int)settings.GroundMask);
+                settings.GroundMask);
 
             return value;
         }
@@ -299,7 +298,7 @@ namespace Melretec.EKP
                 settings.StairsCheckRadius,
                 Vector2.down,
                 0f,
-                (int)settings.StairsMask);
+                settings.StairsMask);
 
             return value;
         }
@@ -316,7 +315,7 @@ namespace Melretec.EKP
                 0f,
                 Vector2.down,
                 0f,
-                (int)settings.StairsMask);
+                settings.StairsMask);
 
             bool rightCheck = Physics2D.BoxCast(
                 position + settings.SidesCheckBox.RightCheck.PositionOffset,
@@ -324,7 +323,7 @@ namespace Melretec.EKP
                 0f,
                 Vector2.down,
                 0f,
-                (int)settings.StairsMask);
+                settings.StairsMask);
 
             bool result = leftCheck && rightCheck && isGrounded && !inStairs;
 
@@ -343,7 +342,7 @@ namespace Melretec.EKP
                 0,
                 Vector2.down,
                 0,
-                (int)settings.GroundMask);
+                settings.GroundMask);
 
             bool leftCheck = Physics2D.BoxCast(
                 position + settings.SidesCheckBox.LeftCheck.PositionOffset,
@@ -351,7 +350,7 @@ namespace Melretec.EKP
                 0,
                 Vector2.down,
                 0,
-                (int)settings.StairsMask);
+                settings.StairsMask);
 
             bool rightCheck = Physics2D.BoxCast(
                 position + settings.SidesCheckBox.RightCheck.PositionOffset,
@@ -359,7 +358,7 @@ namespace Melretec.EKP
                 0,
                 Vector2.down,
                 0,
-                (int)settings.StairsMask);
+                settings.StairsMask);
 
             bool result = !leftCheck && !rightCheck && feetCheck && inStairs;
             return result;
@@ -413,13 +412,13 @@ namespace Melretec.EKP
 
         private void DrawPath()
         {
-            List<Vector3> list = _ai.path.vectorPath;
+            List<Vector3> points = _ai.path.vectorPath;
 
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < points.Count; i++)
             {
                 // Stops before the last point, since each line needs a following point.
-                if (i == list.Count - 1) return;
-                Gizmos.DrawLine(list[i], list[i + 1]);
+                if (i == points.Count - 1) return;
+                Gizmos.DrawLine(points[i], points[i + 1]);
             }
         }
 
@@ -428,15 +427,15 @@ namespace Melretec.EKP
             // The arrowhead's two strokes point back at 20% of size, offset sideways by the
             // perpendicular to form a V.
             Vector2 endPoint = direction.normalized * size;
-            Vector2 halfAngle = Vector2.Perpendicular(direction).normalized;
+            Vector2 perpendicular = Vector2.Perpendicular(direction).normalized;
 
             Gizmos.color = Color.blue;
             Gizmos.DrawRay(origin, endPoint);
 
             Gizmos.color = Color.green;
-            Gizmos.DrawRay(origin + endPoint, (-direction.normalized * size * 0.2f) + (halfAngle * size * 0.2f));
+            Gizmos.DrawRay(origin + endPoint, (-direction.normalized * size * 0.2f) + (perpendicular * size * 0.2f));
             Gizmos.color = Color.red;
-            Gizmos.DrawRay(origin + endPoint, (-direction.normalized * size * 0.2f) - (halfAngle * size * 0.2f));
+            Gizmos.DrawRay(origin + endPoint, (-direction.normalized * size * 0.2f) - (perpendicular * size * 0.2f));
         }
 
     }
