@@ -278,24 +278,24 @@ namespace Melretec.EKP
                 Vector2 distance = _path.vectorPath[i] - transform.position;
                 // True when the point sits on the same horizontal side as Direction, with both
                 // zero counting as a match.
-                bool pointIsNotInDirection = (distance.x > 0 && Direction.x > 0) | (distance.x < 0 && Direction.x < 0) | (distance.x == 0 && Direction.x == 0);
-                bool pointIsNotVertical = (distance.y > 0 && Direction.y > 0) | (distance.y < 0 && Direction.y < 0) | (distance.y == 0 && Direction.y == 0);
+                bool pointIsInDirection = (distance.x > 0 && Direction.x > 0) | (distance.x < 0 && Direction.x < 0) | (distance.x == 0 && Direction.x == 0);
+                bool pointIsInVerticalDirection = (distance.y > 0 && Direction.y > 0) | (distance.y < 0 && Direction.y < 0) | (distance.y == 0 && Direction.y == 0);
                 // A point within 0.3 horizontally but over 0.4 vertically away is treated as lying
                 // on a stair face directly above or below.
                 bool pointInStairsSurface = Mathf.Abs(distance.x) < 0.3f && Mathf.Abs(distance.y) > 0.4f;
 
-                if (!InStairs && !pointIsNotInDirection)
+                if (!InStairs && !pointIsInDirection)
                 {
                     continue;
                 }
                 // In stairs and airborne, a point is skipped only when it fails both the
                 // horizontal and the vertical direction test.
-                if (InStairs && !IsGrounded && !pointIsNotVertical && !pointIsNotInDirection)
+                if (InStairs && !IsGrounded && !pointIsInVerticalDirection && !pointIsInDirection)
                 {
                     continue;
                 }
 
-                if (UnderStairs && !pointIsNotInDirection)
+                if (UnderStairs && !pointIsInDirection)
                 {
                     continue;
                 }
@@ -571,14 +571,14 @@ namespace Melretec.EKP
         private void DrawDebugArrow(Vector2 origin, Vector2 direction,float size)
         {
             // Arrowhead strokes are 20% of the shaft length, angled back on both sides.
-            Vector2 target = direction.normalized * size;
+            Vector2 endPoint = direction.normalized * size;
             Vector2 left = Vector2.Perpendicular(direction).normalized;
             Gizmos.color = Color.blue;
-            Gizmos.DrawRay(origin, target);
+            Gizmos.DrawRay(origin, endPoint);
             Gizmos.color = Color.green;
-            Gizmos.DrawRay(origin + target, -direction.normalized * size * 0.2f + left*size *0.2f);
+            Gizmos.DrawRay(origin + endPoint, -direction.normalized * size * 0.2f + left*size *0.2f);
             Gizmos.color = Color.red;
-            Gizmos.DrawRay(origin + target, -direction.normalized * size * 0.2f - left*size *0.2f);
+            Gizmos.DrawRay(origin + endPoint, -direction.normalized * size * 0.2f - left*size *0.2f);
         }
     }
 }
