@@ -28,7 +28,7 @@ namespace Melretec.EKP {
         public bool OnCoyoteTime => _coyoteTimer > 0;
         public bool IsTouchingWall => CheckWall();
         public float CoyoteTimer { get => _coyoteTimer; set => _coyoteTimer = value; }
-        public int VerticalDirection { get => _verticalDirection; set => _verticalDirection = (int)Mathf.Clamp(value, -1, 1); }
+        public int VerticalDirection { get => _verticalDirection; set => _verticalDirection = Mathf.Clamp(value, -1, 1); }
         public float WallTouchingDirection { get; set; }
         /// <summary>
         /// True for FallingThroughPlatformTime seconds after the last FallThroughPlatform. The
@@ -168,23 +168,23 @@ namespace Melretec.EKP {
         /// </summary>
         private RaycastHit2D GroundRaycast(Vector2 origin, float rayDistance, ref int hitCounter, ref float positionAccumulator) {
             // Uses groundMask, which platforms can change, not Settings.GroundLayer.
-            var output = Physics2D.Raycast(origin, Vector2.down, rayDistance, groundMask);
+            var hit = Physics2D.Raycast(origin, Vector2.down, rayDistance, groundMask);
 
-            if (output) {
+            if (hit) {
                 if (showDebugRays) {
-                    Debug.DrawRay(origin, Vector3.down * output.distance, Color.green);
+                    Debug.DrawRay(origin, Vector3.down * hit.distance, Color.green);
                 }
                 // Only a hit counts and accumulates, but the hit is returned either way so callers
                 // can test it.
                 hitCounter++;
-                positionAccumulator += output.point.y;
-                return output;
+                positionAccumulator += hit.point.y;
+                return hit;
             }
 
             if (showDebugRays) {
                 Debug.DrawRay(origin, Vector3.down * rayDistance, Color.red);
             }
-            return output;
+            return hit;
         }
 
         #endregion
@@ -305,12 +305,12 @@ namespace Melretec.EKP {
         /// Returns true if hit
         /// </summary>
         private bool WallRaycast(Vector2 origin, ref float wallDistance, ref Vector2 normalAverage) {
-            var output =  Physics2D.Raycast(origin, Vector2.right * HorizontalDirection, Settings.WallRaycastDistance, Settings.WallLayer);
+            var hit =  Physics2D.Raycast(origin, Vector2.right * HorizontalDirection, Settings.WallRaycastDistance, Settings.WallLayer);
 
-            if (output) {
-                Debug.DrawRay(origin, Vector3.right * (HorizontalDirection * output.distance), Color.green);
-                wallDistance = output.distance;
-                normalAverage += output.normal;
+            if (hit) {
+                Debug.DrawRay(origin, Vector3.right * (HorizontalDirection * hit.distance), Color.green);
+                wallDistance = hit.distance;
+                normalAverage += hit.normal;
                 return true;
             }
             else {
