@@ -42,8 +42,8 @@ namespace Melretec.EKP
     public override DialogueNode ChildNode
       => this.GetChildNode(this.Evaluate());
 
-    public DialogueNode GetChildNode(bool which)
-      => which ? this.childIfTrue : this.childIfFalse;
+    public DialogueNode GetChildNode(bool condition)
+      => condition ? this.childIfTrue : this.childIfFalse;
   }
 
   public sealed class DialogueFlagNode : DialogueConditionalNode
@@ -222,7 +222,7 @@ namespace Melretec.EKP
     /// Unity's bool conversion is false once the component is destroyed, unlike a plain null check.
     /// </summary>
     public bool Exists()
-      => (bool)this;
+      => this;
   }
 
   [Serializable]
@@ -394,10 +394,10 @@ namespace Melretec.EKP
         return sprite;
       }
 
-      return this.TryGetSprite();
+      return this.GetFirstAssignedSprite();
     }
 
-    private Sprite TryGetSprite()
+    private Sprite GetFirstAssignedSprite()
     {
       if (this.neutralSprite)
       {
