@@ -130,8 +130,8 @@ namespace Melretec.EKP
 
         private void FlipAndPlayWalkAnimation()
         {
-            var destinationPosX = (transform.position + Vector3.right * destinations[currentDestinationIndex]) - visuals.position;
-            var sign = Mathf.Sign(destinationPosX.x);
+            var destinationOffset = (transform.position + Vector3.right * destinations[currentDestinationIndex]) - visuals.position;
+            var sign = Mathf.Sign(destinationOffset.x);
             // Mathf.Sign returns 1 for zero, so the initial zero lastDestination counts as facing
             // right, and the visuals rotate only when the travel direction changes.
             if (Mathf.Sign(lastDestination.x) != sign)
@@ -139,7 +139,7 @@ namespace Melretec.EKP
                 visuals.Rotate(new Vector3(0, 180, 0));
             }
 
-            lastDestination = destinationPosX;
+            lastDestination = destinationOffset;
             
             if (walkAnimation != AnimatorState.None)
                 animator.CrossFade((int)walkAnimation, 0.0f);

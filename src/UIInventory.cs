@@ -36,7 +36,7 @@ namespace Melretec.EKP
             // empty, so later builds reuse the same instances.
             _items ??= new UIInventoryItem[capacity];
 
-            var first = false;
+            var firstSelected = false;
             for (var i = 0; i < capacity; i++)
             {
                 if (!_items[i])
@@ -58,10 +58,10 @@ namespace Melretec.EKP
                 _items[i].Show();
 
                 // Only the first slot holding an item takes selection.
-                if (first)
+                if (firstSelected)
                     continue;
 
-                first = true;
+                firstSelected = true;
                 UIManager.CurrentSelectedObject = _items[i].gameObject;
             }
         }

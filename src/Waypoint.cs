@@ -18,8 +18,8 @@ namespace Melretec.EKP
         {
             if (branches.Count > 0)
             {
-                var branch = Random.Range(0, branches.Count);
-                return branches[branch];
+                var branchIndex = Random.Range(0, branches.Count);
+                return branches[branchIndex];
             }
             else
             {
