@@ -280,27 +280,23 @@ namespace Melretec.EKP
         /// </summary>
         private bool CheckGrounded(Vector2 position)
         {
-            bool value = Physics2D.BoxCast(
+            return Physics2D.BoxCast(
                 position + settings.GroundCheckBox.PositionOffset,
                 settings.GroundCheckBox.Size,
                 0,
                 Vector2.down,
                 0,
                 settings.GroundMask);
-
-            return value;
         }
 
         private bool CheckStairs(Vector2 position)
         {
-            bool value = Physics2D.CircleCast(
+            return Physics2D.CircleCast(
                 position,
                 settings.StairsCheckRadius,
                 Vector2.down,
                 0f,
                 settings.StairsMask);
-
-            return value;
         }
 
         /// <summary>
