@@ -15,7 +15,7 @@ namespace Melretec.EKP
             CoroutineHandler.Start(this, ShakeForTime(center, duration, magnitude, smoothTime));
 
         /// <summary>
-        /// The duration argument is ignored here; the inspector duration is passed instead.
+        /// Uses the given duration with the inspector magnitude and smoothTime.
         /// </summary>
         public CoroutineHandler Shake(Vector3 center, float duration)
             => CoroutineHandler.Start(this, ShakeForTime(center, duration, magnitude, smoothTime));
