@@ -53,7 +53,7 @@ namespace Melretec.EKP
         /// </summary>
         /// <param name="duration">Duration of the transition.</param>
         /// <param name="targetScale">TargetScale of time.</param>
-        /// <returns>A couplet to monitor the transition.</returns>
+        /// <returns>A handler to monitor the transition.</returns>
         public CoroutineHandler SetScale(float duration, float targetScale)
         {
             // While a transition runs, new requests are ignored and the running handler is
@@ -68,7 +68,7 @@ namespace Melretec.EKP
         /// <param name="duration">Duration of the transition.</param>
         /// <param name="targetScale">TargetScale of time.</param>
         /// <param name="curve">Curve of change.</param>
-        /// <returns>A couplet to monitor the transition.</returns>
+        /// <returns>A handler to monitor the transition.</returns>
         public CoroutineHandler SetScale(float duration, float targetScale, AnimationCurve curve)
         {
             if (_slowDownCoroutine.IsActive) return _slowDownCoroutine;
