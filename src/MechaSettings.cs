@@ -333,12 +333,12 @@ public class MechaSettings : MonoBehaviour
 	/// Always returns zero or a negative value, whatever sign is entered. Example: 12 or -12 both
 	/// give -12.
 	/// </summary>
-	public float MaxFallSpeed => 0f - Mathf.Abs(maxFallSpeed);
+	public float MaxFallSpeed => -Mathf.Abs(maxFallSpeed);
 
 	/// <summary>
 	/// Same sign rule as MaxFallSpeed.
 	/// </summary>
-	public float AimMaxFallSpeed => 0f - Mathf.Abs(aimMaxFallSpeed);
+	public float AimMaxFallSpeed => -Mathf.Abs(aimMaxFallSpeed);
 
 	/// <summary>
 	/// Scaled from the negative MaxFallSpeed, so it is negative too. Example: -12 at 0.5 gives -6.
