@@ -321,9 +321,7 @@ namespace Melretec.EKP
                 0f,
                 settings.StairsMask);
 
-            bool result = leftCheck && rightCheck && isGrounded && !inStairs;
-
-            return result;
+            return leftCheck && rightCheck && isGrounded && !inStairs;
         }
 
         /// <summary>
@@ -356,8 +354,7 @@ namespace Melretec.EKP
                 0,
                 settings.StairsMask);
 
-            bool result = !leftCheck && !rightCheck && feetCheck && inStairs;
-            return result;
+            return !leftCheck && !rightCheck && feetCheck && inStairs;
         }
 
         public Flags GetCurrentTargetFlags()
